@@ -1,0 +1,33 @@
+using IxroNix.Base;
+using GARMENIXLibPublic;
+using TorroTec.CustomControl;
+using TorroTec.Public;
+using PeldaVia.Public;
+using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
+
+namespace IxroNix.Transaction
+{
+    class frmSalesOrder : frmTransactionBase
+    {
+        public frmSalesOrder():base(true, true, false) { }
+
+        protected override void SubInitProperties()
+        {
+            base.SubInitProperties();
+            HeaderIcon = FontAwesome.FACartArrowDown;
+            Title = "Sales Order";
+            varIDDbFieldName = "intSONo";
+            varDateDBFieldName = "dtSODate";
+            PropertyClassName = "GARMENIXClass.clsSO";
+            varTrxType = "SO";
+        }
+
+        protected override CustomizeXContentPage FntGenerateCustomerSearchPage()
+        {
+            var page = base.FntGenerateCustomerSearchPage();
+
+            return page;
+        }
+    }
+}

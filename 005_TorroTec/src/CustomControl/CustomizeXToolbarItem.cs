@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+
+namespace TorroTec.CustomControl
+{
+    public class CustomizeXToolbarItem : ToolbarItem
+    {
+
+    }
+
+}

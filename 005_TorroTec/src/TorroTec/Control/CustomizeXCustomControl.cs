@@ -1,0 +1,10 @@
+namespace TorroTec.CustomControl
+{
+    public class CustomizeXCustomControl
+    {
+        public CustomizeXCustomControl()
+        {
+
+        }
+    }
+}
