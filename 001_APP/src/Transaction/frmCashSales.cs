@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using IxroNix.Base;
 using TorroTec.CustomControl;
 using PeldaVia.Class;
-using PeldaVia.Engine;
 using PeldaVia.Interface;
 using PeldaVia.Public;
 using System.Collections.ObjectModel;
@@ -67,7 +66,6 @@ namespace IxroNix.Transaction
             }
         }
 
-        bool blnIsCustSearchRespond = false;
         void TxtCustNm_TextChanged(object sender, TextChangedEventArgs e)
         {
             if (!blnIsCustSearchRespond)

@@ -1,7 +1,6 @@
 using IxroNix.Base;
 using TorroTec.CustomControl;
 using PeldaVia.Class;
-using PeldaVia.Engine;
 using PeldaVia.Interface;
 using PeldaVia.Public;
 using Xamarin.Forms;

@@ -7,9 +7,7 @@ using TorroTec.CustomControl;
 using TorroTec.Public;
 using PeldaVia.Interface;
 using PeldaVia.Public;
-using TorroTec.Pages;
 using JalsaLin.Public;
-using PeldaVia.CustomControl;
 
 namespace JalsaLin.Pages
 {
@@ -273,6 +271,9 @@ namespace JalsaLin.Pages
             gdNew.Children.Add (imgHeader);
             gdNew.Children.Add (imgUser, 1, 1);
             gdNew.Children.Add (txtUserNm, 3, 1);
+            var tapUserProfile = new TapGestureRecognizer ();
+            tapUserProfile.Tapped += (sender, e) => NavigateToUserProfile (this, e);
+            gdNew.GestureRecognizers.Add (tapUserProfile);
 
             return gdNew;
         }

@@ -4,8 +4,6 @@ namespace TorroTec.CustomControl
     using PeldaVia.Public;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
-    using PeldaVia.Return;
-    using PeldaVia.CustomControl.Interface;
     using PeldaVia.Interface;
 
     public class CustomizeXColorPicker : StackLayout, InterBaseControl, InterFillControl

@@ -56,7 +56,7 @@ namespace IxroNix.Search
 
                 EnmRetrieveDataBehaviour ParentEnmBehaviour = EnmRetrieveDataBehaviour.Local;
                 ObservableCollection<string> arrPrimaryKey = new ObservableCollection<string>() { InvID.ToString() }, arrDatabaseUpdateCol = new ObservableCollection<string>() { "InsertUpdate" };
-                ObservableCollection<string> arrSelectString = new ObservableCollection<string>() { "decListPrice,decCost,decMinimumSP,decMaxSP,varSellingprice1,varSellingprice2,varSellingprice3,varSellingprice4,varSellingprice5" };
+                ObservableCollection<string> arrSelectString = new ObservableCollection<string>() { "decListPrice,decCost,decMinimumSP,decMaxSP,decAvgCost,varSellingPrice1,varSellingPrice2,varSellingPrice3,varSellingPrice4,varSellingPrice5" };
                 ObservableCollection<string> arrNonQueryString = new ObservableCollection<string>() { null };
                 ObservableCollection<string> arrFunctionName = new ObservableCollection<string>() { "SubSearchForMoreInfoByIDSelect" },
                                              arrClassName = new ObservableCollection<string>() { "GARMENIXClass.clsInvMaster" },

@@ -4,7 +4,6 @@ using System;
 using TorroTec.CustomControl;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;
-using TorroTec.Entities;
 using PeldaVia.Public;
 using IxroNix.Base;
 using static PeldaVia.Public.ModLibVariable;

@@ -51,6 +51,7 @@ namespace IxroNix.Supplier
             base.SubInitProperties("Supplier Listing");
             this.ClassNameEntry = "GARMENIXClass.clsSuppMaster";
             this.ReturnTableNameEntry = "SearchProperty";
+            this.FunctionNameEntry = "SubForFilterByTypeSelect";
             this.ReturnColumn = "intSuppID,charRef,varSuppNm,charSuppType,intRecordCount,charCurrCode,varPayTerm";
             this.SearchKeyOffLineDatabaseFieldName = "varSuppNm";
             FunctionInput = "true";

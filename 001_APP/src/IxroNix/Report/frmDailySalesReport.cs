@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Plugin.BxlMpXamarinSDK.Public;
 
-using System.Functions;
 
 using TorroTec;
 using TorroTec.CustomControl;

@@ -3,9 +3,7 @@ using System;
 using Xamarin.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Plugin.BxlMpXamarinSDK.Public;
 
-using System.Functions;
 
 using TorroTec;
 using TorroTec.CustomControl;
@@ -67,8 +65,8 @@ namespace IxroNix.Search
             CustomizeXButton btnSearch = new CustomizeXButton { Text = "Search", Theme = ModLibVariable.EnmThemeOption.Button0 };
 
             CustomizeXTextBox txtMustShowNL = new CustomizeXTextBox() { FillControlValue = "true", DatabaseFieldName = "blnShowNL", IsVisible = false, IsSQLiteField = false };
-            CustomizeXTextBox txtMustShowPO = new CustomizeXTextBox() { FillControlValue = "true", DatabaseFieldName = "blnShowPR", IsVisible = false, IsSQLiteField = false };
-            CustomizeXTextBox txtMustShowPR = new CustomizeXTextBox() { FillControlValue = "true", DatabaseFieldName = "blnShowPO", IsVisible = false, IsSQLiteField = false };
+            CustomizeXTextBox txtMustShowPO = new CustomizeXTextBox() { FillControlValue = "true", DatabaseFieldName = "blnShowPO", IsVisible = false, IsSQLiteField = false };
+            CustomizeXTextBox txtMustShowPR = new CustomizeXTextBox() { FillControlValue = "true", DatabaseFieldName = "blnShowPR", IsVisible = false, IsSQLiteField = false };
             CustomizeXTextBox txtUseLongModel = new CustomizeXTextBox() { FillControlValue = "true", DatabaseFieldName = "blnUseLongModel", IsVisible = false, IsSQLiteField = false };
             CustomizeXTextBox txtUseLongDesc = new CustomizeXTextBox() { FillControlValue = "true", DatabaseFieldName = "blnUseLongDesc", IsVisible = false, IsSQLiteField = false };
 

@@ -5,7 +5,6 @@ using TorroTec.CustomControl;
 using TorroTec;
 using PeldaVia.Public;
 using PeldaVia.Class;
-using GARMENIXClass;
 using PeldaVia.Interface;
 using Newtonsoft.Json.Linq;
 
@@ -84,7 +83,7 @@ namespace IxroNix.Search
                         "Inv_MonthlyPurchase",
                     },
                     new ObservableCollection<string>() {
-                        "varNote,charSuppItemCode,intImageCount,varDesc,varModel,varLongDesc,varLongModel,varBrandDesc,varGrpDesc,varItemTypeDesc,varOENo,charOEM,varInnerDiameter,varOuterDiameter,varHeight,varSize,varWeight,charLocation,charLocation2,charLocation3,charDiscCode,varCountryNm,varSpare1,varSpare2,varSpare3,varSpare4,varSpare5,varSpare6,varSpare7,varSpare8,varSpare9,varSpare10,charItemCode,decAvgCost,decListPrice,decCost,decMinimumSP,decMaxSP,varSellingprice1,varSellingprice2,varSellingprice3,varSellingprice4,varSellingprice5,decONSOOrder,decOnOrder,decQtyOnHand,decOnFaulty",
+                        "varNote,charSuppItemCode,intImageCount,varDesc,varModel,varLongDesc,varLongModel,varBrandDesc,varGrpDesc,varItemTypeDesc,varOENo,charOEM,varInnerDiameter,varOuterDiameter,varHeight,varSize,varWeight,charLocation,charLocation2,charLocation3,charDiscCode,varCountryNm,varSpare1,varSpare2,varSpare3,varSpare4,varSpare5,varSpare6,varSpare7,varSpare8,varSpare9,varSpare10,charItemCode,decAvgCost,decListPrice,decCost,decMinimumSP,decMaxSP,varSellingPrice1,varSellingPrice2,varSellingPrice3,varSellingPrice4,varSellingPrice5,decONSOOrder,decOnOrder,decQtyOnHand,decOnFaulty",
                         null,
                         null,
                     },

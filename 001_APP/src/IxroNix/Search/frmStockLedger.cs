@@ -1,9 +1,7 @@
 using Xamarin.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Plugin.BxlMpXamarinSDK.Public;
 
-using System.Functions;
 
 using TorroTec;
 using TorroTec.CustomControl;

@@ -93,7 +93,7 @@ namespace JalsaLin.Pages
                     ModGenPub.FntBuildFormGroup("Password", new List<View>{
                         fldPassword
                     }),
-                    btnEdit}), pnlName: "pnlCurrEmail");
+                    btnEdit}), varBaseID: "pnlCurrEmail");
 
             CustomizeXPanel pnlNewEmail = ModGenPub.FntBuildGroupPanel("Edit Email & Password", ModGenPub.FntBuildGroupBodyPanel(new List<View>{
                     ModGenPub.FntBuildFormGroup("Current Password", new List<View>{
@@ -107,7 +107,7 @@ namespace JalsaLin.Pages
                         btnCancel,
                         btnSave
                         }
-                    }}), pnlName: "pnlNewEmail");
+                    }}), varBaseID: "pnlNewEmail");
 
             CustomizeXPanel pnlfrmEmailPassword = new CustomizeXPanel()
             {

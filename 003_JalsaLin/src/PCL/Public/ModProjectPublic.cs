@@ -4,6 +4,7 @@ using TorroTec.CustomControl;
 using static TorroTec.Public.ModGenPub;
 using TorroTec.Public;
 using static PeldaVia.Public.ModLibPublic;
+using static PeldaVia.Public.ModLibVariable;
 using PeldaVia.Public;
 using PeldaVia.Class;
 using Xamarin.Forms;

@@ -19,6 +19,17 @@ namespace JalsaLin.Pages {
         protected string SQLiteFieldName { get; set; }
         protected string SQLiteSettingName { get; set; }
 
+        public FrmSetting() {
+            cmbLanguage = new CustomizeXComboBox { DatabaseFieldName = "intLanguageID", WidthRequest = 150 };
+            SQLiteFieldName = "varSettingNm";
+            blnShowSaveSuccessMessage = true;
+            SubInitProperties();
+            Content = new CustomizeXScrollView { Content = FntGenerateMainPanel() };
+            var tbiSave = new ToolbarItem { Text = "Save" };
+            tbiSave.Clicked += TbiSave_Clicked;
+            ToolbarItems.Add(tbiSave);
+        }
+
         protected override void OnAppearing() {
             base.OnAppearing();
 

@@ -114,10 +114,10 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
                         }
 
                         //スケール調整
-                        using (var scaledrawble = GetScaleDrawable(bmpdrwbl, model.ImageWidthRequest, model.ImageHeightRequest))
+                        var scaledrawble = GetScaleDrawable(bmpdrwbl, model.ImageWidthRequest, model.ImageHeightRequest);
                         {
 
-                            Drawable left = null, right = null, top = null, bottom = null;
+                            Drawable left = scaledrawble, right = null, top = null, bottom = null;
 
                             const int padding = 10;
 
@@ -257,7 +257,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
         public bool OnTouch(Android.Views.View v, Android.Views.MotionEvent e)
         {
 
-            ButtonRenderer renderer = v.Tag as ButtonRenderer;
+            var renderer = v.Tag as Xamarin.Forms.Platform.Android.AppCompat.ButtonRenderer;
 
             //ボタン押下時にforms側で保持しているテキストに更新
             if (renderer != null && e.Action == Android.Views.MotionEventActions.Down)

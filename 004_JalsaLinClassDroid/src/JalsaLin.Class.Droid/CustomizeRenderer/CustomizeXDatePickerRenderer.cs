@@ -50,7 +50,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
                 {
                     if (ea.HasFocus)
                     {
-                        DatePickerDialog dpd_t = new DatePickerDialog(Context, SubUpdateDate, Element.Date.Year, Element.Date.Month, Element.Date.Day);
+                        DatePickerDialog dpd_t = new DatePickerDialog(Context, SubUpdateDate, Element.Date.Year, Element.Date.Month - 1, Element.Date.Day);
                         dpd_t.UpdateDate(Element.Date);
                         dpd_t.Show();
 
@@ -60,7 +60,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
                 };
 
                 //ここから干渉なしで気になる項目。gotFocus デフォルトコントローラーのEditText表示エリアを押されたとき
-                dpd = new DatePickerDialog(Context, SubUpdateDate, Element.Date.Year, Element.Date.Month, Element.Date.Day);
+                dpd = new DatePickerDialog(Context, SubUpdateDate, Element.Date.Year, Element.Date.Month - 1, Element.Date.Day);
                 dpd.DismissEvent += Dpd_DismissEvent;
                 txtTemp.Click += (sender, ea) =>
                 {

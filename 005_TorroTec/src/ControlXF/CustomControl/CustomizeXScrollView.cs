@@ -96,7 +96,7 @@ namespace TorroTec.CustomControl
                             picFingerHint = new CustomizeXPictureBox() { Source = "tf1.png", WidthRequest = 37, HeightRequest = 56, BaseID = "picTF" };
                         }
                         rlCheck.Children.Add(picFingerHint, Constraint.RelativeToParent((Parent) => { return (Parent.Width - 37) / 2; }), null, null, null);
-                        if (e.Direction == ModLibVariable.EnmOverScrollDirection.top)
+                        if (e.Direction == ModLibVariable.EnmOverScrollDirection.Top)
                         {
                             await picFingerHint.RotateTo(180, 100);
                         }
@@ -119,7 +119,7 @@ namespace TorroTec.CustomControl
                     }
                     else
                     {
-                        if (e.Direction == ModLibVariable.EnmOverScrollDirection.top)
+                        if (e.Direction == ModLibVariable.EnmOverScrollDirection.Top)
                         {
                             await picTF.RotateTo(180, 100);
                         }

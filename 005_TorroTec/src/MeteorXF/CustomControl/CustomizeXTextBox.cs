@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using PeldaVia.Public;
 using PeldaVia.Interface;
 using TorroTec.Public;
-using PeldaVia.Model;
 
 namespace TorroTec.CustomControl
 {
@@ -251,10 +250,11 @@ namespace TorroTec.CustomControl
         private int intTabIndex = -1;
         #endregion
 
-        public CustomizeXTextBox() : this(null, false)
+        public CustomizeXTextBox() : this((View)null, false)
         {
 
         }
+        public CustomizeXTextBox(string varIcon, bool blnShowClearButton) : this(string.IsNullOrEmpty(varIcon) ? null : new CustomizeXLabel { Text = varIcon }, blnShowClearButton) { }
 
         protected CustomizeXTextBox(View vwIcon, bool blnShowClearButton)
         {

@@ -151,7 +151,7 @@ namespace TorroTec.CustomControl
                             return Parent.Width;
                         })
                         );
-                rlContent.Children.Add(MessageControl,
+                rlContent.Children.Add((View)MessageControl,
                     Constraint.Constant(0),
                         Constraint.RelativeToParent((Parent) =>
                         {
@@ -182,7 +182,7 @@ namespace TorroTec.CustomControl
         public enum EnmStandardControlDirection
         {
             Bottom,
-            Up
+            Up, Tab, Left
         }
         CustomizeXLoading lcForm = new CustomizeXLoading() { IsVisible = true };
         CustomizeXThemeEditor teForm;

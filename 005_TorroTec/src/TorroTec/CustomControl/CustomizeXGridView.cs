@@ -1,10 +1,7 @@
 using TorroTec.Public;
-using TorroTec.PublicVariable;
-using TorroTec.ScreenMVVM;
 using PeldaVia.Interface;
 using PeldaVia.Public;
-using PeldaVia.Public.ContentObject;
-using PeldaVia.Public.ModLibVariable;
+using static PeldaVia.Public.ModLibVariable;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

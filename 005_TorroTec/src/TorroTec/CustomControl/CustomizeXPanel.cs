@@ -328,7 +328,7 @@ namespace TorroTec.CustomControl
             set
             {
                 enmTheme = value;
-                SubSetTheme(this);
+                this.SubSetTheme();
             }
         }
         #endregion

@@ -36,7 +36,7 @@ namespace TorroTec.CustomControl
             set
             {
                 enmTheme = value;
-                SubSetTheme(this);
+                this.SubSetTheme();
             }
         }
 

@@ -33,7 +33,7 @@ namespace IxroNix.Customer
             var pnlAddress = FntGenerateDataControl(new string[,] {
                       {"Addr", "" , "", "", "City"        , "State"            , "Country"         , "TEL"      , "FAX"},
                        {"charShipAddr1", "charShipAddr2", "charShipAddr3", "charShipPostCode", "varShipCity", "intShipStateID", "intShipCountryID", "varShipPhone", "varShipFax"}},
-                 Color.Black, fontName: "FontAwesome", secondColumnWidth: 60);
+                 Color.Black, varLabelFontFamily: "FontAwesome", intLabelWidth: 60);
 
             ((CustomizeXLabel)pnlAddress.FntFindMeteorControl("intShipStateID")).IsVisible = false;
             ((CustomizeXLabel)pnlAddress.FntFindMeteorControl("intShipCountryID")).IsVisible = false;
@@ -42,7 +42,7 @@ namespace IxroNix.Customer
             var pnlGeneral = FntGenerateDataControl(new string[,] {
                       {"Reg.No"  ,  "GST No"      , "Salesman"            , "Group"            , "Credit Limit"      , "Credit Term"         , "Email"      , "Region","EXT C/Limit","EXP C/Limit","EXT C/Term","EXP C/Term" },
                        {"varRegNo", "varTax"      , "varSalmanNm"         , "varCustGrpDesc"   , "decCreditLimit"    , "intPayTermID"        , "varShipEmail",   "charShortDesc", "decAdtnCreditLimit", "dtAdtnCreditLimitExpDate", "varAdtnPayTermID" , "dtAdtnPayTermExpDate"}},
-                Color.Black, fontName: "FontAwesome", secondColumnWidth: 90);
+                Color.Black, varLabelFontFamily: "FontAwesome", intLabelWidth: 90);
             ((CustomizeXLabel)pnlGeneral.FntFindMeteorControl("decCreditLimit")).BindFormat = "{0:N2}";
             ((CustomizeXLabel)pnlGeneral.FntFindMeteorControl("intPayTermID")).BindFormat   = "{0} Day(s)";
 

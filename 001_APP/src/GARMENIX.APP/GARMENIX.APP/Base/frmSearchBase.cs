@@ -32,6 +32,11 @@ namespace IxroNix.Base
         public string SearchKeyOffLineDatabaseFieldName { get; set; }
 
         #endregion
+        public frmSearchBase()
+        {
+            txtSearchKey = new CustomizeXTextBox { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.Center, Placeholder = "Search", BaseID = "txtSearchKey" };
+            chkOnline = new CustomizeXCheckBox { IsToggled = true, BaseID = "chkOnline" };
+        }
         protected virtual void SubInitProperties(string varTitle)
         {
             Title = varTitle;

@@ -6,10 +6,8 @@ using Xamarin.Forms;
 using Newtonsoft.Json.Linq;
 using System.Collections.ObjectModel;
 using PeldaVia.Interface;
-using PeldaVia.UI;
 using PeldaVia.Public;
 using TorroTec.CustomControl;
-using TorroTec.UI;
 using TorroTec.Public;
 using PeldaVia.Class;
 using JalsaLin.Public;
@@ -156,6 +154,32 @@ namespace JalsaLin.Pages
         /// <summary>Gets or sets the Login Method.</summary>
         /// <value>The Login Method.</value>
         public ModLibVariable.EnmLoginMethod LoginMethod { get; set; }
+        #endregion
+
+        #region Constructor
+
+        public FrmLogin() : this(ModLibVariable.EnmLoginMethod.UserID) { }
+
+        public FrmLogin(ModLibVariable.EnmLoginMethod enmLoginMethod)
+        {
+            LoginMethod = enmLoginMethod;
+            txtUserID = new CustomizeXTextBox { Placeholder = "User ID", DatabaseFieldName = "charUserID" };
+            txtPassword = new CustomizeXTextBox { Placeholder = "Password", DatabaseFieldName = "charPassword", IsPassword = true };
+            cmbServiceUrl = new CustomizeXComboBox { DatabaseFieldName = "varWSUrl" };
+            btnLogin = new CustomizeXButton { Text = "Login", Theme = ModLibVariable.EnmThemeOption.XBtnPrimary };
+            btnRegister = new CustomizeXButton { Text = "Register", Theme = ModLibVariable.EnmThemeOption.Link, IsVisible = false };
+            btnForgotPassword = new CustomizeXButton { Text = "Forgot Password", Theme = ModLibVariable.EnmThemeOption.Link, IsVisible = false };
+            btnRetry = new CustomizeXButton { Text = "Retry", Theme = ModLibVariable.EnmThemeOption.XBtnDanger, IsVisible = false };
+            imgMainLogin = new CustomizeXPictureBox { Source = ImageSource.FromFile("logo_200.png"), HorizontalOptions = LayoutOptions.CenterAndExpand };
+            txtTest = new CustomizeXTextBox();
+            dtpTest = new CustomizeXDateTimePicker();
+            lblTest = new CustomizeXLabel();
+            pnlContainer = new CustomizeXPanel { HorizontalOptions = LayoutOptions.CenterAndExpand };
+            pnlDeviceInfo = new CustomizeXPanel { JsonPostDataTableName = "SearchProperty" };
+            pnlLoginPanel = new CustomizeXPanel { JsonPostDataTableName = enmLoginMethod == ModLibVariable.EnmLoginMethod.UserID ? "InsertUpdate" : "SearchProperty", Padding = 20, Spacing = 10 };
+            SubInitProperties();
+        }
+
         #endregion
 
         #region Sub Init Properites

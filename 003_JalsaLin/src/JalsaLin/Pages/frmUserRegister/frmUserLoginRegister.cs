@@ -4,10 +4,10 @@ using System.Threading.Tasks;
 using JalsaLin.Public;
 using TorroTec.CustomControl;
 using TorroTec.Public;
-using TorroTec.Public.ModGenPub;
+using static TorroTec.Public.ModGenPub;
 using PeldaVia.Class;
 using PeldaVia.Interface;
-using PeldaVia.Public.ModLibVariable;
+using static PeldaVia.Public.ModLibVariable;
 using Xamarin.Forms;
 using static PeldaVia.Public.ModLibPublic;
 

@@ -25,7 +25,6 @@ using JalsaLin.Class.Droid;
 using JalsaLin.Class.Droid.Public;
 using JalsaLin.Class.Droid.GCM;
 using JalsaLin.Class.Droid.CustomizeRenderer;
-using ModGeneralPublic = TorroTec.Public.ModPublic;
 using ModBaseVariable = JalsaLin.Public.ModProjectVariable;
 using ModAndroidPublic = JalsaLin.Class.Droid.Public.ModProjectDroidPublic;
 using ModAndroidVariable = JalsaLin.Class.Droid.Public.ModProjectDroidVariable;
@@ -93,6 +92,7 @@ namespace JalsaLin.Class.Droid
             base.OnCreate(bundle);
 
             Xamarin.Forms.Forms.Init(this, bundle);
+            ModAndroidPublic.SubSetupPlatform();
             AppMain = FntCreateApplication();
             LoadApplication(AppMain);
 

@@ -197,7 +197,7 @@ namespace TorroTec.CustomControl
 
         private void PnlTabBody_SwipeUp(object sender, EventArgs e)
         {
-            if (TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.UpDow
+            if (TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.UpDown
                 || TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRightUpDown)
             {
                 SubSwitchTab(-1);
@@ -215,7 +215,7 @@ namespace TorroTec.CustomControl
 
         private void PnlTabBody_SwipeDown(object sender, EventArgs e)
         {
-            if (TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.UpDow
+            if (TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.UpDown
                 || TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRightUpDown)
             {
                 SubSwitchTab(1);

@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using Element = Xamarin.Forms.Element;
 
 namespace TorroTec.Public
 {
@@ -147,7 +148,7 @@ namespace TorroTec.Public
                             varCharUserID: new ObservableCollection<string>() { ModLibVariable.charUserID },
                             varCharPassword: new ObservableCollection<string>() { ModLibVariable.charPassword },
                             varIntRole: new ObservableCollection<int>() { 2 },
-                            varIntDepartment: new ObservableCollection<string>() { null, null },
+                            varIntDepartment: new ObservableCollection<string>() { null },
                             varIntPageNum: new ObservableCollection<int>() { 0 },
                             varIntRefresh: new ObservableCollection<int>() { 0 },
                             pnlLayout: new ObservableCollection<Layout<View>[]>() { new Layout<View>[] { pnlParam } });

@@ -25,6 +25,30 @@ namespace IxroNix.Base
 
         #endregion
 
+        #region Constructor
+
+        public frmHistoryBase(JObject jData, bool blnShowFilterControl)
+        {
+            SubInitProperties(jData);
+
+            cmbFilter = new CustomizeXComboBox { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.Center, TabSkip = true, Theme = ModLibVariable.EnmThemeOption.ComboBox_CBX7, BaseID = "cmbFilter" };
+            foreach (string varPeriod in new string[] { "3 Months", "6 Months", "1 Year", "2 Years", "All" })
+            {
+                cmbFilter.Items.Add(varPeriod);
+            }
+            txtPeriodFrom = new CustomizeXTextBox { IsVisible = false, DatabaseFieldName = "dtTrxDateFrom" };
+            txtPeriodTo = new CustomizeXTextBox { IsVisible = false, DatabaseFieldName = "dtTrxDateTo" };
+
+            rptResult = FntGenerateGridView(jData);
+            pnlFilter = FntGenerateFilterPanel(jData, rptResult, blnShowFilterControl);
+            rptResult.AppendResult = SubLoadNextPage;
+            Content = FntGenerateMainPanel(jData, pnlFilter, rptResult);
+
+            cmbFilter.SelectedIndex = 0;
+        }
+
+        #endregion
+
         #region Protected Property
 
         protected string ReturnTableNameEntry { get; set; }
@@ -54,6 +78,8 @@ namespace IxroNix.Base
         protected virtual void SubInitProperties(JObject jData)
         {
             this.Title = "History Base";
+            ReturnTableNameEntry = "SearchProperty";
+            FunctionNameEntry = "SubSearchSelect";
 
             this.LoadingControlDirection = EnmStandardControlDirection.Tab;
             this.MessageControlDirection = EnmStandardControlDirection.Tab;

@@ -1,5 +1,4 @@
 using IxroNix.Base;
-using GARMENIXLibPublic;
 using TorroTec.CustomControl;
 using TorroTec.Public;
 using PeldaVia.Public;

@@ -1,4 +1,3 @@
-using GARMENIXLibPublic;
 using TorroTec.CustomControl;
 using TorroTec.Public;
 using PeldaVia.Public;

@@ -1205,7 +1205,7 @@ namespace IxroNix.Base
                 JObject SelectedItem = (JObject)rptItems.ItemSourceJSon.SelectToken("[?(@.intRunningNo == " + ID + ")]");
 
                 SubReplaceItemRepeaterData();
-                SelectedItem.Add("varServerUrl", ModLibVariable.ServiceUrl);
+                SelectedItem["varServerUrl"] = ModLibVariable.ServiceUrl;
                 ModLibVariable.SQLiteDatabase.SubProcessData(EnmQueryType.Insert, "Cart", SelectedItem.ToString());
 
                 SubInitialRepeaterData();

@@ -1,6 +1,5 @@
 using JalsaLin.Public;
 using TorroTec.CustomControl;
-using PeldaVia.InterfaceClass;
 using PeldaVia.Public;
 using Newtonsoft.Json.Linq;
 using System;

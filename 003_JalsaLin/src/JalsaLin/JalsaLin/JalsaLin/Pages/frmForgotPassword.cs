@@ -44,7 +44,7 @@ namespace JalsaLin.Pages
             CustomizeXButton btnBack = new CustomizeXButton() { Text = "Back", BaseID = "btnBack", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.Dark };
             CustomizeXButton btnRetry = new CustomizeXButton() { Text = "Resend Code to Email", BaseID = "btnRetry", TabSkip = true, Theme = ModLibVariable.EnmThemeOption.Dark, IsEnabled=false };
             CustomizeXTextBox txtCode1 = new CustomizeXTextBox() { BaseID = "txtCode1", WidthRequest = 30, FontSize = 24, Keyboard = Keyboard.Numeric, HorizontalTextAlignment = TextAlignment.Center };
-            txtCode1.MaxLength = 2;
+            txtCode1.MaxLength = 1;
             CustomizeXTextBox txtCode2 = new CustomizeXTextBox() { BaseID = "txtCode2", WidthRequest = 30, FontSize = 24, Keyboard = Keyboard.Numeric, HorizontalTextAlignment = TextAlignment.Center };
             txtCode2.MaxLength = 1;
             CustomizeXTextBox txtCode3 = new CustomizeXTextBox() { BaseID = "txtCode3", WidthRequest = 30, FontSize = 24, Keyboard = Keyboard.Numeric, HorizontalTextAlignment = TextAlignment.Center };
@@ -124,7 +124,7 @@ namespace JalsaLin.Pages
                 btnRetrieve.IsEnabled = false;
                 jData1 = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.NonQuery, new ObservableCollection<string> { varInputEmail },
                     new ObservableCollection<string>() { "InsertUpdate" },
-                    new ObservableCollection<string> { "intUserID", "charEmail" },
+                    new ObservableCollection<string> { "intUserID,charEmail" },
                     new ObservableCollection<string>() { null }, new ObservableCollection<string>() { "SubForgotMobilePassword" }, new ObservableCollection<string>() { "MeteorGeneral.clsMasUser" },
                     new ObservableCollection<string>() {null }, new ObservableCollection<string> { null }, new ObservableCollection<int>() { 0 }, new ObservableCollection<string>() { null }, new ObservableCollection<int>() { 0 }, new ObservableCollection<int>() { 0 },
                     new ObservableCollection<Layout<View>[]>() { new Layout<View>[] { pnl,pnlEmail } },

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using Android.Graphics;
+using Android.Net.Wifi;
+using Android.OS;
+using PeldaVia.Public;
+
+namespace JalsaLin.Class.Droid.Public
+{
+    public static class ModProjectDroidVariable
+    {
+        public static Typeface TypefaceAweSome;
+        public static Typeface TypeGlyphicons;
+        public static WifiManager.WifiLock wifiLock;
+        public static PowerManager.WakeLock wakeLock;
+        public static ModLibVariable.EnmScreenOrientation EnmScreenOrientationNow;
+        public static int intStatusBarHeight;
+        public static bool blnIsFingerInScreen;
+        /// <summary>
+        /// Border bitmaps of the panels, one per size
+        /// </summary>
+        public static List<Bitmap> bmList = new List<Bitmap>();
+    }
+}
