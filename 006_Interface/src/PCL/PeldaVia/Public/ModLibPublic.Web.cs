@@ -19,6 +19,7 @@ namespace PeldaVia.Public
     //        jTables: { <JsonPostDataTableName>: [ {DatabaseFieldName: FillControlValue, ...}, ... ] } }   (one request per entry of the lists)
     //   POST {url}/api/combo/{varTableSource}  body { varFilter, varDisplayMember, varValueMember, varOrderBy, varParameter }
     //   answer { blnSuccess, varMessage, jResult: [rows] }; blnSuccess false = refused, varMessage says why ({url} "" = ModLibVariable.ServiceUrl).
+    //   A refusal is thrown to the caller, except with the Normal behaviour: then the page's message control shows it and the request gives no rows.
     public static partial class ModLibPublic
     {
         #region Web Service
@@ -68,6 +69,11 @@ namespace PeldaVia.Public
                         catch (HttpRequestException) when (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.OnlineFirst)
                         {
                             jRows = FntOfflineRows(varOfflineNm, arrPanel, jBody);
+                        }
+                        catch (Exception ex) when (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.Normal && pgInterface != null && !(ex is HttpRequestException))
+                        {
+                            pgInterface.MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Warning);
+                            jRows = new JArray();
                         }
                         if (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.OnlineFirst || !string.IsNullOrEmpty(FntAt(varFieldValueNumType, i)))
                         {

@@ -29,7 +29,7 @@ namespace PeldaVia.Public
         #endregion
 
         #region Fill Control
-        /// <summary>Sets FillControlValue of every fill control under the views whose DatabaseFieldName is a key of jData.</summary>
+        /// <summary>Sets FillControlValue (the JToken, null for a JSON null) of every fill control under the views whose DatabaseFieldName is a key of jData.</summary>
         public static void SubFillControl(JObject jData, Action acBeforeFill = null, Action acAfterFill = null, params View[] fillControl)
         {
             acBeforeFill?.Invoke();
@@ -38,7 +38,7 @@ namespace PeldaVia.Public
                 JToken jValue = string.IsNullOrEmpty(ctrl.DatabaseFieldName) ? null : jData.GetValue(ctrl.DatabaseFieldName, StringComparison.OrdinalIgnoreCase);
                 if (jValue != null)
                 {
-                    ctrl.FillControlValue = jValue is JValue ? ((JValue)jValue).Value : jValue;
+                    ctrl.FillControlValue = jValue.Type == JTokenType.Null ? null : jValue;
                 }
             }
             acAfterFill?.Invoke();
