@@ -45,11 +45,17 @@ namespace GARMENIX.Tests
         /// <summary>Starts the app on the device (as the README's start command does), types the lines and returns what the device printed.</summary>
         public string FntRunDevice(string varFilesFolder, params string[] arrLines)
         {
+            return FntRunDeviceOn(Port, varFilesFolder, arrLines);
+        }
+
+        /// <summary>The same, with the addresses pointed at the given port of this machine (a closed port: no service can be reached).</summary>
+        public static string FntRunDeviceOn(int intPort, string varFilesFolder, params string[] arrLines)
+        {
             ProcessStartInfo psi = new ProcessStartInfo("dotnet", "Device.dll")
             {
                 WorkingDirectory = AppContext.BaseDirectory, RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false
             };
-            psi.Environment["http_proxy"] = "http://127.0.0.1:" + Port;
+            psi.Environment["http_proxy"] = "http://127.0.0.1:" + intPort;
             psi.Environment["DEVICE_FILES"] = varFilesFolder ?? Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             using (Process prcDevice = Process.Start(psi))
             {

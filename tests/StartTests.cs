@@ -14,6 +14,20 @@ namespace GARMENIX.Tests
         }
 
         [Fact]
+        public void StartShowsLoginPageAndBackTwiceAsksToExit()
+        {
+            string varOut = ServerFixture.FntRunDeviceOn(1, null, "back", "back");
+            string varStart = varOut.Substring(0, varOut.IndexOf("\n> "));
+            Assert.Contains("== frmGARMENIXLogin: Login ==", varStart);
+            Assert.Contains("TextBox @charUserID", varStart);
+            Assert.Contains("TextBox @charPassword", varStart);
+            Assert.Contains("ComboBox @varWSUrl", varStart);
+            Assert.Contains("Button \"Retry\"", varStart);
+            Assert.Contains("* toast: Press back again", varOut.Substring(varOut.IndexOf("> back"), varOut.LastIndexOf("> back") - varOut.IndexOf("> back")));
+            Assert.Contains("* exit: 0", ServerFixture.FntAfter(varOut, "back"));
+        }
+
+        [Fact]
         public void LicenceRefusedShowsRegisterPageAndRegistrationIsRefused()
         {
             string varOut = svr.FntRunDevice(null, "type varContactNo 60123456789", "tap Register Now");
