@@ -17,6 +17,7 @@ namespace PhoneDevice
         private readonly List<DeviceTimer> lstTimers = new List<DeviceTimer>();
         private readonly Thread thrUi = Thread.CurrentThread;
         private int intOutstanding;
+        private long lngClockMs;
         #endregion
 
         public DeviceUiThread()
@@ -25,7 +26,6 @@ namespace PhoneDevice
         }
 
         #region Properties
-        public long ClockMs { get; private set; }
         public int WaitingForUser { get; set; }
         public List<string> Record { get; } = new List<string>();
         #endregion
@@ -84,7 +84,7 @@ namespace PhoneDevice
         {
             lock (lstTimers)
             {
-                lstTimers.Add(new DeviceTimer { DueMs = ClockMs + (long)interval.TotalMilliseconds, IntervalMs = (long)interval.TotalMilliseconds, Callback = callback });
+                lstTimers.Add(new DeviceTimer { DueMs = lngClockMs + (long)interval.TotalMilliseconds, IntervalMs = (long)interval.TotalMilliseconds, Callback = callback });
             }
         }
 
@@ -175,7 +175,7 @@ namespace PhoneDevice
                 }
                 if (actNext == null)
                 {
-                    actNext = FntTakeTimer(ClockMs);
+                    actNext = FntTakeTimer(lngClockMs);
                 }
                 if (actNext != null)
                 {
@@ -216,7 +216,7 @@ namespace PhoneDevice
         /// <summary>Advances the device clock, firing the timers that fall due on the way; while async work is outstanding, real time passes too (Task.Delay).</summary>
         public void SubAdvanceClock(long lngMs, int intTimeoutMs, Action idle)
         {
-            long lngTarget = ClockMs + lngMs;
+            long lngTarget = lngClockMs + lngMs;
             while (true)
             {
                 long lngDue = long.MaxValue;
@@ -231,10 +231,10 @@ namespace PhoneDevice
                 {
                     break;
                 }
-                ClockMs = Math.Max(ClockMs, lngDue);
+                lngClockMs = Math.Max(lngClockMs, lngDue);
                 FntRunUntilIdle(intTimeoutMs, idle);
             }
-            ClockMs = lngTarget;
+            lngClockMs = lngTarget;
             var swWatch = Stopwatch.StartNew();
             while (swWatch.ElapsedMilliseconds < lngMs && Volatile.Read(ref intOutstanding) - WaitingForUser > 0)
             {

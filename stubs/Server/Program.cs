@@ -460,6 +460,7 @@ namespace GarmenixServer
             var jRow = (JObject)jParty.DeepClone();
             jRow["varPayTerm"] = FntTableValue("Adm_PayTermTbl", "intPayTermID", jParty["intPayTermID"], "varPayTerm");
             jRow["varAdtnPayTermID"] = FntTableValue("Adm_PayTermTbl", "intPayTermID", jParty["intAdtnPayTermID"], "varPayTerm");
+            jRow["intPayTermID"] = FntTableValue("Adm_PayTermTbl", "intPayTermID", jParty["intPayTermID"], "intDays"); // the info pages show it as "n Day(s)"
             return jRow;
         }
 
@@ -513,13 +514,14 @@ namespace GarmenixServer
             return jResult;
         }
 
-        /// <summary>Outstanding documents as at the period's end, credits settling the oldest first, by age.</summary>
+        /// <summary>Outstanding documents as at the period's last day, credits settling the oldest first, by calendar months of age.</summary>
         private static JArray FntAging(bool blnCustomer, JObject jBody)
         {
             var varKey = blnCustomer ? "intCustID" : "intSuppID";
             var jID = FntPosted(jBody, varKey);
             var jParty = FntFind(blnCustomer ? "customers" : "suppliers", varKey, jID);
             var dtTo = FntDate(FntPosted(jBody, "dtTrxDateTo")) ?? dtToday;
+            var dtAsAt = dtTo.AddDays(-1);
             var lst = FntLedgerEntries(blnCustomer, jID).Where(x => (DateTime)x["dtTrxDate"] < dtTo).ToList();
             var decCredit = -lst.Where(x => FntSigned(x) < 0).Sum(FntSigned);
             var arrBucket = new[] { "Current", "1 Month", "2 Months", "3 Months", "4 Months & Above" };
@@ -528,10 +530,15 @@ namespace GarmenixServer
             {
                 var decOpen = FntSigned(jTrx) - Math.Min(decCredit, FntSigned(jTrx));
                 decCredit -= FntSigned(jTrx) - decOpen;
-                arrAmount[Math.Min(Math.Max((dtTo - (DateTime)jTrx["dtTrxDate"]).Days - 1, 0) / 30, arrBucket.Length - 1)] += decOpen;
+                var dtTrx = (DateTime)jTrx["dtTrxDate"];
+                arrAmount[Math.Min(Math.Max((dtAsAt.Year - dtTrx.Year) * 12 + dtAsAt.Month - dtTrx.Month, 0), arrBucket.Length - 1)] += decOpen;
             }
             arrAmount[0] -= decCredit;
-            var jRow = new JObject { { varKey, jID }, { blnCustomer ? "varCustNm" : "varSuppNm", jParty?[blnCustomer ? "varCustNm" : "varSuppNm"] } };
+            var jRow = new JObject { { varKey, jID } };
+            if (blnCustomer)
+            {
+                jRow["varCustNm"] = jParty?["varCustNm"];
+            }
             for (var i = 0; i < arrBucket.Length; i++)
             {
                 jRow[arrBucket[i]] = arrAmount[i];

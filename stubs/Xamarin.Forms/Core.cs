@@ -291,6 +291,7 @@ namespace Xamarin.Forms
 
         protected override void InsertItem(int index, T item)
         {
+            if (Contains(item)) return;
             base.InsertItem(index, item);
             elmOwner.SubAdopt(item, blnLogical);
             actChanged?.Invoke();

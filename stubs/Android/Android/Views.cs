@@ -209,6 +209,13 @@ namespace Android.Views
             child.Parent = this;
         }
 
+        public void AddView(View child, int index)
+        {
+            child.Parent?.RemoveView(child);
+            lstChild.Insert(index, child);
+            child.Parent = this;
+        }
+
         public void RemoveView(View view)
         {
             if (lstChild.Remove(view))

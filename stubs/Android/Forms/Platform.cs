@@ -178,7 +178,8 @@ namespace Xamarin.Forms.Platform.Android
                 {
                     IVisualElementRenderer rendererChild = Platform.CreateRenderer(vChild);
                     dicChild[vChild] = rendererChild;
-                    renderer.ViewGroup.AddView(rendererChild.ViewGroup);
+                    // as XF's drawer renderer: the detail's view comes before the master's
+                    renderer.ViewGroup.AddView(rendererChild.ViewGroup, (renderer.Element as MasterDetailPage)?.Detail == vChild ? 0 : renderer.ViewGroup.ChildCount);
                 }
             }
             else if (child != null && !lstWatched.Contains(child))

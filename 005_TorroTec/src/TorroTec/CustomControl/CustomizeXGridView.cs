@@ -689,7 +689,7 @@ namespace TorroTec.CustomControl
                 Children.Clear();
             }
             SubResizeHeightRequest();
-            blnIsAndroidChangeOrientation = true;
+            blnIsAndroidChangeOrientation = svContainer.Height != HeightRequest;
             SubHideMenu();
             SubSetupControlRange(true);
             ActionAfterSourceChanged?.Invoke();
@@ -752,6 +752,14 @@ namespace TorroTec.CustomControl
             finally
             {
                 blnIsScrollBarSizeAllocating = false;
+            }
+            if (pgMain == null)
+            {
+                ModGenPub.SubFindMainPage(ref pgMain, this);
+            }
+            if (lyRecycle.Any(m => m.Index == RowsCount - 1) && AppendResult != null && RowsCount < RecordCount && pgMain != null && !pgMain.CancelToken.IsRunning)
+            {
+                AppendResult();
             }
         }
         

@@ -175,7 +175,7 @@ namespace IxroNix.Search
 
         private void IconShoppingCart_TextChanged(object sender, TextChangedEventArgs e)
         {
-            if (iconShoppingCart.Text != "0")
+            if (iconShoppingCart.Text.Trim() != "0")
             {
                 iconShoppingCart.IsEnabled = true;
             }
@@ -274,7 +274,7 @@ namespace IxroNix.Search
                     }
                     if (lblSelectedPrice != null)
                     {
-                        lblSelectedPrice.FillControlValue = 0;
+                        lblSelectedPrice.FillControlValue = (double?)rptResult.ItemSourceJSon[intIndex]["decSelectedPrice"] ?? 0;
                     }
                 }
             }
@@ -348,6 +348,7 @@ namespace IxroNix.Search
                     var lblSelectedPrice = pnl.FntFindControlByID("lblSelectedPrice") as InterFillControl;
 
                     lblSelectedPrice.FillControlValue = decSelectedPrice;
+                    jItemData["decSelectedPrice"] = decSelectedPrice;
 
                     if (decQty > 0)
                     {

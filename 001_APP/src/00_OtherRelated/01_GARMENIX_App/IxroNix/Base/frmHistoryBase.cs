@@ -188,7 +188,7 @@ namespace IxroNix.Base
             if (cmbCurr.SelectedIndex != -1 && cmbCurr.SelectedItem(CustFilterValueMember) != "-1")
             {
                 //Filter by selected customer
-                foreach (var item in RptJsonCache.SelectTokens("[?(@." + CustFilterValueMember + " == " + cmbCurr.SelectedItem(CustFilterValueMember) + ")]"))
+                foreach (var item in RptJsonCache.Where(x => x[CustFilterValueMember]?.ToString() == cmbCurr.SelectedItem(CustFilterValueMember)))
                 {
                     jaToPost.Add(item);
                 }

@@ -169,7 +169,7 @@ namespace IxroNix.Base
         {
             try
             {
-                if (!blnIconScannerModeIsFocused && tctMain.SelectedTabPage.View == tpDetails && e.Text != "")
+                if ((!blnIconScannerModeIsFocused || sender == iconScannerMode) && tctMain.SelectedTabPage.View == tpDetails && !string.IsNullOrEmpty(e.Text))
                 {
                     lblItemCode.FillControlValue = e.Text;
                     SubReplaceItemRepeaterData();

@@ -49,13 +49,13 @@ namespace IxroNix.Base
 
             try
             {
+                cmbStateNm.SelectedIndexChanged += CmbStateNm_SelectedIndexChanged;
+                cmbCountryNm.SelectedIndexChanged += CmbCountryNm_SelectedIndexChanged;
+
                 ObservableCollection<JArray> Data = await ModLibPublic.FntRetrieveComboBoxSource(ModLibVariable.ServiceUrl, this, CancelToken, false, "Adm_StateTbl", "", "", "", "", "");
                 cmbStateNm.ItemSourceJSon = Data[0];
                 Data = await ModLibPublic.FntRetrieveComboBoxSource(ModLibVariable.ServiceUrl, this, CancelToken, false, "Adm_CountryTbl", "", "", "", "", "");
                 cmbCountryNm.ItemSourceJSon = Data[0];
-
-                cmbStateNm.SelectedIndexChanged += CmbStateNm_SelectedIndexChanged;
-                cmbCountryNm.SelectedIndexChanged += CmbCountryNm_SelectedIndexChanged;
 
                 await FntRetrieveData(ObjectData, "", "0", "SubSearchByIDSelect", null);
             }
