@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -12,6 +13,8 @@ namespace GARMENIX.Tests
     public sealed class ServerFixture : IDisposable
     {
         public int Port { get; }
+        /// <summary>What the server printed (e.g. its "MAIL to" lines).</summary>
+        public List<string> Output { get; } = new List<string>();
         private readonly Process prcServer;
 
         public ServerFixture()
@@ -24,7 +27,7 @@ namespace GARMENIX.Tests
             {
                 WorkingDirectory = AppContext.BaseDirectory, RedirectStandardOutput = true, UseShellExecute = false
             });
-            prcServer.OutputDataReceived += (s, e) => { };
+            prcServer.OutputDataReceived += (s, e) => { lock (Output) { Output.Add(e.Data ?? ""); } };
             prcServer.BeginOutputReadLine();
             for (int i = 0; i < 200; i++)
             {

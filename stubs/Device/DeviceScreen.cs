@@ -237,9 +237,15 @@ namespace PhoneDevice
         /// <summary>Rebuilds the rows of the screen from Application.Current.MainPage.</summary>
         public void SubRefresh()
         {
+            SubRefresh(Application.Current?.MainPage);
+        }
+
+        /// <summary>The same from a given page (tests in-process: the login page, which the licence refusal keeps off the screen).</summary>
+        public void SubRefresh(Page pgMain)
+        {
             Rows.Clear();
             var lstChain = new List<Page>();
-            CurrentPage = FntVisiblePage(Application.Current?.MainPage, lstChain);
+            CurrentPage = FntVisiblePage(pgMain, lstChain);
             if (CurrentPage == null)
             {
                 SubAdd(null, 0, "(no page)", null);

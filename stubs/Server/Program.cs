@@ -376,6 +376,10 @@ namespace GarmenixServer
                     {
                         throw new Exception("This email address is already registered!");
                     }
+                    if (FntStr(jNew["charPassword"]) != FntStr(jNew["charPasswordCfm"]))
+                    {
+                        throw new Exception("Password and confirm password do not match!");
+                    }
                     jNew.Remove("charPasswordCfm");
                     jNew["intUserID"] = FntNextNo(FntList("users"), "intUserID");
                     jNew["charUserID"] = jNew["charEmail"];

@@ -24,6 +24,7 @@ namespace JalsaLin.Class.Droid.GCM
             {
                 string varToken = InstanceID.GetInstance(this).GetToken(varGCMSenderID, "GCM", null);
                 Log.Info(TAG, "GCM Registration Token: " + varToken);
+                Xamarin.Forms.Device.BeginInvokeOnMainThread(() => TorroTec.Public.ModGenPub.SubOnGCMRegistered(varToken));
                 sharedPreferences.Edit().PutBoolean(QuickstartPreferences.SENT_TOKEN_TO_SERVER, true).Apply();
             }
             catch (Exception e)

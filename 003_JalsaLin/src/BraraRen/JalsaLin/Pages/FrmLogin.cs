@@ -267,6 +267,7 @@ namespace JalsaLin.Pages
         {
             try
             {
+                ModLibVariable.ServiceUrl = (string)cmbServiceUrl.FillControlValue;
                 var Page = new frmForgotPassword();
                 await Navigation.PushAsync(Page);
             }
@@ -283,6 +284,7 @@ namespace JalsaLin.Pages
         {
             try
             {
+                ModLibVariable.ServiceUrl = (string)cmbServiceUrl.FillControlValue;
                 await Navigation.PushAsync(RegisterPage);
             }
             catch (Exception ex)
