@@ -203,7 +203,7 @@ namespace PhoneDevice
             {
                 object objSource = FntGet(el, "Source");
                 string varHtml = Convert.ToString(FntGet(objSource, "Html") ?? FntGet(objSource, "Url"));
-                varHtml = System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(varHtml ?? "", "<[^>]*>", " "), "\\s+", " ").Trim();
+                varHtml = System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Replace(varHtml ?? "", "<style[^>]*>.*?</style>|<[^>]*>", " ", System.Text.RegularExpressions.RegexOptions.Singleline), "\\s+", " ").Trim();
                 return "\"" + (varHtml.Length > 80 ? varHtml.Substring(0, 80) + "..." : varHtml) + "\"";
             }
             string varText = FntShow(FntGet(el, "Text"));
@@ -322,7 +322,12 @@ namespace PhoneDevice
             }
             foreach (Element elChild in lstChildren)
             {
+                int intChildAt = Rows.Count;
                 blnAny |= SubWalk(elChild, intChildDepth, blnHidden);
+                if (FntIsCovered(elChild))
+                {
+                    Rows.Skip(intChildAt).ToList().ForEach(r => r.Covered = true);
+                }
             }
             if (!blnAny && !FntIsTappable(el))
             {
@@ -333,6 +338,15 @@ namespace PhoneDevice
                 Rows.Insert(intAt, new DeviceRow { Target = el, Line = blnHidden ? null : new string(' ', intDepth * 2) + FntKind(el) + varMarks + varState + (FntIsTappable(el) ? " (tap)" : ""), Keys = FntKeys(el), Ids = FntKeys(el, true), Kind = FntKind(el) });
             }
             return true;
+        }
+
+        /// <summary>A child of an absolute or relative layout under a later sibling that takes touches over all of it (a dialog's backdrop): a finger cannot reach it.</summary>
+        private static bool FntIsCovered(Element el)
+        {
+            var vw = el as VisualElement;
+            var lstSiblings = (el.Parent is AbsoluteLayout || el.Parent is RelativeLayout) && vw != null ? FntChildren(el.Parent).ToList() : new List<Element>();
+            return lstSiblings.Skip(lstSiblings.IndexOf(el) + 1).OfType<VisualElement>().Any(c => c.IsVisible && !c.InputTransparent && c.Width > 0 && c.Height > 0
+                && c.X <= vw.X && c.Y <= vw.Y && c.X + c.Width >= vw.X + vw.Width && c.Y + c.Height >= vw.Y + vw.Height);
         }
 
         private static bool FntIsTableOrList(Element el)
@@ -391,7 +405,7 @@ namespace PhoneDevice
             };
             foreach (Func<DeviceRow, bool> tier in lstTiers)
             {
-                DeviceRow row = Rows.FirstOrDefault(r => tier(r) && (fits == null || (r.Target is Element && (fits((Element)r.Target) || FntDescendant((Element)r.Target, fits) != null))));
+                DeviceRow row = Rows.OrderBy(r => r.Covered).FirstOrDefault(r => tier(r) && (fits == null || (r.Target is Element && (fits((Element)r.Target) || FntDescendant((Element)r.Target, fits) != null))));
                 if (row != null)
                 {
                     return row;
@@ -410,6 +424,7 @@ namespace PhoneDevice
         public List<string> Ids;
         public string Value;
         public string Kind;
+        public bool Covered;
 
         public bool FntNames(string varTarget)
         {

@@ -198,11 +198,7 @@ namespace TorroTec.CustomControl
 
 
 
-        public event EventHandler<TextChangedEventArgs> TextChanged
-        {
-            add { txtMain.TextChanged += value; }
-            remove { txtMain.TextChanged -= value; }
-        }
+        public event EventHandler<TextChangedEventArgs> TextChanged;
 
 
 
@@ -389,6 +385,7 @@ namespace TorroTec.CustomControl
                 btnClear.IsEnabled = (!(txtMain.Text == ""));
             }
             ModLibPublic.SubUpdateRepeaterJsonData(this);
+            TextChanged?.Invoke(this, e);
         }
 
         protected override void OnSizeAllocated(double width, double height)

@@ -12,6 +12,7 @@ namespace JalsaLin
 
         public App(System.Type frmLoginType)
         {
+            ModProjectPublic.SubInitialGlobalVariable();
             if (ModProjectVariable.frmLoginLoad == null)
                 ModProjectVariable.frmLoginLoad = (FrmLogin)System.Activator.CreateInstance(frmLoginType);
 

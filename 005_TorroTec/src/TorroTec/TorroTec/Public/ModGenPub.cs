@@ -974,6 +974,7 @@ namespace TorroTec.Public
                             pnlLayout: new ObservableCollection<Layout<View>[]>() { new Layout<View>[]{pnlUserInfo}, null, null });
 
                 PeldaVia.Public.ModLibVariable.UserInfo = lst[0];
+                PeldaVia.Public.ModLibVariable.IsAdmin = lst[0].Count > 0 && (bool?)lst[0][0]["blnIsAdmin"] == true;
                 PeldaVia.Public.ModLibVariable.UserAccessRight = lst[1];
                 PeldaVia.Public.ModLibVariable.Language = lst[2];
             }

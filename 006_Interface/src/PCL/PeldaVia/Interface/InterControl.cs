@@ -22,9 +22,7 @@ namespace PeldaVia.Interface
         object FillControlValue { get; set; }
         bool TabSkip { get; }
         bool IsSQLiteField { get; }
-        ModLibVariable.EnmOffLineCondition OffLineCondition { get; }
         string OffLineDatabaseFieldName { get; }
-        void SubClearControl();
     }
 
     public interface InterContainerControl
@@ -81,7 +79,6 @@ namespace PeldaVia.Interface
     public interface InterListing
     {
         JArray ItemSourceJSon { get; set; }
-        void SubMergeData(JArray jArrNews, bool blnIsClearData = false);
         void SubUpdateItem(int intCheckNo, bool blnUpdateViewCellControl, params View[] arrControl);
     }
 
