@@ -111,6 +111,8 @@ namespace GarmenixServer
                 jTrx["varCustAddr"] = string.Join(", ", new[] { "charShipAddr1", "charShipAddr2", "charShipAddr3", "charShipPostCode", "varShipCity" }
                     .Select(x => (string)jCust[x]).Where(x => !string.IsNullOrEmpty(x)));
             }
+            jTrx["charRef"] = jTrx["charRef"] ?? "";
+            jTrx["varCustAddr"] = jTrx["varCustAddr"] ?? "";
             if (jSupp != null)
             {
                 jTrx["varSuppNm"] = jSupp["varSuppNm"];

@@ -31,6 +31,31 @@ namespace Android.OS
         AcquireCausesWakeup = 268435456
     }
 
+    /// <summary>A lock whose acquiring and releasing the device records (wake lock, Wi-Fi lock).</summary>
+    public abstract class RecordedLock : Java.Lang.Object
+    {
+        readonly string varTag;
+
+        protected RecordedLock(string tag)
+        {
+            varTag = tag;
+        }
+
+        public bool IsHeld { get; private set; }
+
+        public void Acquire()
+        {
+            IsHeld = true;
+            DeviceRecord.SubRecord("lock", varTag + " acquired");
+        }
+
+        public void Release()
+        {
+            IsHeld = false;
+            DeviceRecord.SubRecord("lock", varTag + " released");
+        }
+    }
+
     public class PowerManager : Java.Lang.Object
     {
         public WakeLock NewWakeLock(WakeLockFlags levelAndFlags, string tag)
@@ -38,27 +63,10 @@ namespace Android.OS
             return new WakeLock(tag);
         }
 
-        public class WakeLock : Java.Lang.Object
+        public class WakeLock : RecordedLock
         {
-            readonly string varTag;
-
-            internal WakeLock(string tag)
+            internal WakeLock(string tag) : base(tag)
             {
-                varTag = tag;
-            }
-
-            public bool IsHeld { get; private set; }
-
-            public void Acquire()
-            {
-                IsHeld = true;
-                DeviceRecord.SubRecord("lock", varTag + " acquired");
-            }
-
-            public void Release()
-            {
-                IsHeld = false;
-                DeviceRecord.SubRecord("lock", varTag + " released");
             }
         }
     }
@@ -99,27 +107,10 @@ namespace Android.Net.Wifi
             return new WifiLock(tag);
         }
 
-        public class WifiLock : Java.Lang.Object
+        public class WifiLock : Android.OS.RecordedLock
         {
-            readonly string varTag;
-
-            internal WifiLock(string tag)
+            internal WifiLock(string tag) : base(tag)
             {
-                varTag = tag;
-            }
-
-            public bool IsHeld { get; private set; }
-
-            public void Acquire()
-            {
-                IsHeld = true;
-                DeviceRecord.SubRecord("lock", varTag + " acquired");
-            }
-
-            public void Release()
-            {
-                IsHeld = false;
-                DeviceRecord.SubRecord("lock", varTag + " released");
             }
         }
     }
