@@ -84,7 +84,8 @@ namespace GARMENIX.Tests
         [Fact]
         public void J33MoreInfoShowsDetailsPricesQuantitiesMonthsAndImages()
         {
-            string varInfo = ServerFixture.FntAfter(FntRunRow("CTN-WHT-60", "tap [FAInfo]"), "tap [FAInfo]");
+            string varOut = FntRun(null, "type charItemCode CTN", "tap Search", "tap CTN-WHT-60", "tap [FAInfo]", "back", "tap CTN-BLK-60", "tap [FAInfo]");
+            string varInfo = ServerFixture.FntAfter(varOut.Substring(0, varOut.IndexOf("> back")), "tap [FAInfo]");
             Assert.Contains("== frmMoreInfo: More Info ==", varInfo);
             Assert.Contains("PictureBox <http://service.example/Inv_StockImageTbl/1_2.jpg>", varInfo);
             Assert.Contains("@varLongDesc \"100% Cotton Poplin, White, 60 inch width, per metre\"", varInfo);
@@ -99,6 +100,7 @@ namespace GARMENIX.Tests
             Assert.Contains("Label \"80\"", varSales);
             Assert.Contains("Label \"40\"", varSales);
             Assert.Contains("Label \"1000\"", FntBetween(varInfo, "\"Purchase Quantity\"", "\n\n"));
+            Assert.Contains("@varLongDesc \"100% Cotton Poplin, Black", ServerFixture.FntAfter(varOut, "tap [FAInfo]"));
         }
 
         [Fact]

@@ -85,8 +85,8 @@ namespace GARMENIX.Tests
         [Fact]
         public void J29CustomerInfoFromRowButton()
         {
-            string varOut = FntRun("tap Customer", "tap Alpha Fashion Boutique", "tap FAInfo");
-            string varInfo = ServerFixture.FntAfter(varOut, "tap FAInfo");
+            string varOut = FntRun("tap Customer", "tap Alpha Fashion Boutique", "tap FAInfo", "back", "tap Batik House Melaka", "tap FAInfo");
+            string varInfo = ServerFixture.FntAfter(varOut.Substring(0, varOut.IndexOf("> back")), "tap FAInfo");
             Assert.Contains("== frmCustomerInfo: Alpha Fashion Boutique ==", varInfo);
             Assert.Contains("#lblStateName \"W.P. Kuala Lumpur\"", varInfo);
             Assert.Contains("#lblCountryName \"Malaysia\"", varInfo);
@@ -96,6 +96,7 @@ namespace GARMENIX.Tests
             Assert.Contains("@dtAdtnCreditLimitExpDate \"30 Jun 2027\"", varInfo);
             Assert.Contains("@varAdtnPayTermID \"60 Days\"", varInfo);
             Assert.Contains("@dtAdtnPayTermExpDate \"31 Mar 2027\"", varInfo);
+            Assert.Contains("== frmCustomerInfo: Batik House Melaka ==", ServerFixture.FntAfter(varOut, "tap FAInfo"));
         }
 
         [Fact]

@@ -999,7 +999,7 @@ namespace TorroTec.CustomControl
             CustomizeXGridViewLayout lySelected = lyRecycle.Where(m => m.Layout == ((Layout)sender).Parent).ToList()[0];
             int intClickedIndex = lySelected.Index;
 
-            if (SelectMethod == EnmDataGridSelectMethod.Single && intSelectedIndex.Count > 0)
+            if (SelectMethod != EnmDataGridSelectMethod.Multi && intSelectedIndex.Count > 0)
             {
                 intSelectedIndex.Clear();
             }
@@ -1013,7 +1013,7 @@ namespace TorroTec.CustomControl
             }
             SubOnItemSelected(lySelected);
 
-            if (SelectMethod == EnmDataGridSelectMethod.Single && intSelectedIndex.Count > 0)
+            if (SelectMethod != EnmDataGridSelectMethod.Multi && intSelectedIndex.Count > 0)
             {
                 lyRecycle.ForEach(m => m.SubSetSelect(false));                    
             }
