@@ -123,10 +123,10 @@ namespace PhoneDevice
         {
         }
 
-        /// <summary>Work off the UI thread: HTTP requests in flight or queued thread-pool work (what is left otherwise is only waiting on timers such as Task.Delay).</summary>
+        /// <summary>Work off the UI thread that the app waits on: the HTTP requests in flight (what is left otherwise is only waiting on timers such as Task.Delay).</summary>
         private bool FntBusyElsewhere()
         {
-            return Volatile.Read(ref intHttpInFlight) > 0 || ThreadPool.PendingWorkItemCount > 0;
+            return Volatile.Read(ref intHttpInFlight) > 0;
         }
         #endregion
 
