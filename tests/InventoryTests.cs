@@ -1,5 +1,10 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using IxroNix.Search;
+using Newtonsoft.Json.Linq;
+using PeldaVia.Public;
+using Xamarin.Forms;
 using Xunit;
 
 namespace GARMENIX.Tests
@@ -182,6 +187,20 @@ namespace GARMENIX.Tests
             string varList = ServerFixture.FntAfter(varOut, "tap Search");
             Assert.Contains("@decSP2 \"$: 11.50\"", varList);
             Assert.DoesNotContain("@decListPrice", varList);
+        }
+
+        [Fact]
+        public void PriceRowWithoutPriceIsNotPickedOnTap()
+        {
+            ModLibVariable.ServiceUrl = "";
+            List<double> lstPicked = new List<double>();
+            frmInventoryPrice frm = new frmInventoryPrice(1, "Cotton Poplin White 60in", (varLabel, decPrice) => lstPicked.Add(decPrice));
+            frm.InitContent(JObject.Parse("{\"decListPrice\":12.5,\"decMinimumSP\":null,\"varSellingPrice1\":\"\"}"));
+            foreach (Cell cell in frm.trContentList.SelectMany(sec => sec))
+            {
+                cell.OnTapped();
+            }
+            Assert.Equal(new[] { 12.5 }, lstPicked);
         }
 
         [Fact]

@@ -140,7 +140,10 @@ namespace IxroNix.Search
                     };
                     Cell.Tapped += (object sender, EventArgs e) =>
                     {
-                        actRowClickedCallBack?.Invoke(pvarLabel, Double.Parse(pvarData));
+                        if (Double.TryParse(pvarData, out double decSelectedPrice))
+                        {
+                            actRowClickedCallBack?.Invoke(pvarLabel, decSelectedPrice);
+                        }
                     };
 
                     ctsecPriceSection.Add(Cell);

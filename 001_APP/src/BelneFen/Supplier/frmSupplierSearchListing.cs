@@ -16,13 +16,13 @@ namespace IxroNix.Supplier
         private CustomizeXButton btnSupplierInfo;
 
 
-        private static CustomizeXCheckBox chkIncludeAR = new CustomizeXCheckBox() { DatabaseFieldName = "blnIncludeAR", BaseID = "chkIncludeAR", IsVisible = false, IsSQLiteField = false };
-        private static CustomizeXCheckBox chkIncludeCS = new CustomizeXCheckBox() { DatabaseFieldName = "blnIncludeCS", BaseID = "chkIncludeCS", IsVisible = false, IsSQLiteField = false };
+        private CustomizeXCheckBox chkIncludeAR = new CustomizeXCheckBox() { DatabaseFieldName = "blnIncludeAR", BaseID = "chkIncludeAR", IsVisible = false, IsSQLiteField = false };
+        private CustomizeXCheckBox chkIncludeCS = new CustomizeXCheckBox() { DatabaseFieldName = "blnIncludeCS", BaseID = "chkIncludeCS", IsVisible = false, IsSQLiteField = false };
 
         private bool blnIncludeAR = false,blnIncludeCS=false;
         #region Filter Control
 
-        private static CustomizeXTextBox txtAROffLine = new CustomizeXTextBox()
+        private CustomizeXTextBox txtAROffLine = new CustomizeXTextBox()
         {
             OffLineDatabaseFieldName = "charSuppType",
             FillControlValue = "CR",
@@ -31,7 +31,7 @@ namespace IxroNix.Supplier
             OffLineCondition = EnmOffLineCondition.Equal,
         };
 
-        private static CustomizeXTextBox txtCSOffLine = new CustomizeXTextBox()
+        private CustomizeXTextBox txtCSOffLine = new CustomizeXTextBox()
         {
             OffLineDatabaseFieldName = "charSuppType",
             FillControlValue = "CS",
@@ -63,7 +63,7 @@ namespace IxroNix.Supplier
         }
         #endregion
         #region Extra Button Click
-        private static void SubSetIncludeData(bool blnIncludeCS, bool blnIncludeAR, bool blnIncludeTB)
+        private void SubSetIncludeData(bool blnIncludeCS, bool blnIncludeAR, bool blnIncludeTB)
         {
             chkIncludeAR.Toggled += (s, e) => { txtAROffLine.FillControlValue = chkIncludeAR.IsToggled ? "CR" : "ZZZ"; };
             chkIncludeCS.Toggled += (s, e) => { txtCSOffLine.FillControlValue = chkIncludeCS.IsToggled ? "CS" : "ZZZ"; };

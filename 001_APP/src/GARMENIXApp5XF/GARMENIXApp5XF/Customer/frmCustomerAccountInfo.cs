@@ -168,12 +168,12 @@ namespace IxroNix.Customer
 
                 if (!strIgnoreRow.Contains(varFieldName))
                 {
-                    if (intRowNo <= (int)Math.Ceiling((double)jtRow.Count() / 2))
+                    if (intRowNo < (int)Math.Ceiling((double)jtRow.Cast<JProperty>().Count(p => !strIgnoreRow.Contains(p.Name)) / 2))
                         pnlLeft.FntAddControl(pnlRow);
                     else
                         pnlRight.FntAddControl(pnlRow);
+                    intRowNo++;
                 }
-                intRowNo++;
             }
 
             pnlCustAgingContainer.FntAddControl(pnlLeft, pnlRight);

@@ -123,7 +123,7 @@ namespace IxroNix.Supplier
 
                 if (!arrUnwantedfield.Contains(FieldName))
                 {
-                    if (idx <= Math.Ceiling((double)jData[0][0].Count() / 2))
+                    if (idx < Math.Ceiling((double)jData[0][0].Cast<JProperty>().Count(p => !arrUnwantedfield.Contains(p.Name)) / 2))
                     {
                         LayoutLeft.Children.Add(TemplateObj);
                     }
@@ -131,9 +131,9 @@ namespace IxroNix.Supplier
                     {
                         LayoutRight.Children.Add(TemplateObj);
                     }
-                }
 
-                idx++;
+                    idx++;
+                }
             }
 
             pnlSuppAgingContainer.Children.Add(LayoutLeft);
