@@ -36,6 +36,19 @@ namespace GARMENIX.Tests
         }
 
         [Fact]
+        public void LocalStoreSelectsAndDeletesRowsByDateText()
+        {
+            clsSQLiteDatabase db = new clsSQLiteDatabase(new SQLiteConnection(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())));
+            db.SubProcessData(EnmQueryType.Insert, "Cart", "{\"intInvID\":1,\"dtTrxDate\":\"2026-12-11T00:00:00\"}");
+            db.SubProcessData(EnmQueryType.Insert, "Cart", "{\"intInvID\":2,\"dtTrxDate\":\"2026-12-12T00:00:00\"}");
+
+            var lstDate = db.SubProcessData(EnmQueryType.Select, "Cart", null, new ObservableCollection<string> { "dtTrxDate" }, new ObservableCollection<object> { "2026-12-11T00:00:00" });
+            Assert.Equal(1, (int)JObject.Parse(Assert.Single(lstDate).varJsonData)["intInvID"]);
+            db.SubProcessData(EnmQueryType.Delete, "Cart", null, new ObservableCollection<string> { "dtTrxDate" }, new ObservableCollection<object> { "2026-12-12T00:00:00" });
+            Assert.Single(db.SubProcessData(EnmQueryType.Select, "Cart"));
+        }
+
+        [Fact]
         public void PanelIsFilledFromJsonAndCollectedBackByDatabaseFieldName()
         {
             CustomizeXTextBox txtName = new CustomizeXTextBox { DatabaseFieldName = "varCustNm" };

@@ -70,7 +70,7 @@ namespace PeldaVia.Public
                         {
                             jRows = FntOfflineRows(varOfflineNm, arrPanel, jBody);
                         }
-                        catch (Exception ex) when (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.Normal && pgInterface != null && !(ex is HttpRequestException))
+                        catch (Exception ex) when (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.Normal && pgInterface != null && !(ex is HttpRequestException) && ctsToken?.IsCancellationRequested != true)
                         {
                             pgInterface.MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Warning);
                             jRows = new JArray();

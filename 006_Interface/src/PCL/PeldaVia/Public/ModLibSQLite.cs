@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SQLite;
 using PeldaVia.Class;
@@ -58,7 +59,8 @@ namespace PeldaVia.Public
                         }
                         return lstDelete;
                     default:
-                        return FntSelect(varTable, varColumns, varData);
+                        List<clsGeneralDBModel> lstSelect = FntSelect(varTable, varColumns, varData);
+                        return intRetrieveTop > 0 ? lstSelect.Skip(Math.Max(intPageNum - 1, 0) * intRetrieveTop).Take(intRetrieveTop).ToList() : lstSelect;
                 }
             }
         }
@@ -86,7 +88,7 @@ namespace PeldaVia.Public
             {
                 return true;
             }
-            JObject jRow = varJsonData == null ? null : JToken.Parse(varJsonData) as JObject;
+            JObject jRow = varJsonData == null ? null : JsonConvert.DeserializeObject<JToken>(varJsonData, new JsonSerializerSettings { DateParseHandling = DateParseHandling.None }) as JObject;
             for (int i = 0; i < varColumns.Count; i++)
             {
                 if (varColumns[i] == null)
