@@ -17,9 +17,8 @@ namespace TorroTec.CustomControl
             get { return base.Date; }
             set
             {
-                DateTime dtOldScreen = base.Date;
+                dtOldScreen = base.Date;
                 base.Date = value;
-                if (EventDateChanged != null) EventDateChanged(this, new DateChangedEventArgs(dtOldScreen, value));
             }
         }
 

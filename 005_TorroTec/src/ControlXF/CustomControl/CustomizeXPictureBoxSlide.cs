@@ -90,6 +90,7 @@ namespace TorroTec.CustomControl
             }
             catch (Exception ex)
             {
+                TorroTec.Public.ModGenPub.ParentPage(this)?.MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Warning);
             }
         }       
         private void svScrolled_Scrolled(object sender, EventArgs e)

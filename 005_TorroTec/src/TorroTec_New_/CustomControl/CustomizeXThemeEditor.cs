@@ -204,6 +204,8 @@ namespace TorroTec.CustomControl
             {
                 JObject jObjNew = cmbTComp.ItemSourceJSon[cmbTComp.SelectedIndex] as JObject;
                 string varOV = FntGetInputValue();
+                if (varOV == null)
+                    throw new Exception("Unable to read the input value.");
                 jObjNew["varOverridedValue"] = varOV;
                 JArray jarrNew = new JArray(jObjNew);
 

@@ -155,11 +155,12 @@ namespace TorroTec.Public
 
                         if ((int)lst[0][0]["intUserNotificationID"] < 1)
                         {
-                            throw new Exception();
+                            throw new Exception("Unable to save the device subscription.");
                         }
                     }
                     catch (Exception ex)
                     {
+                        pgThis.MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Warning);
                     }
                 }
             }
