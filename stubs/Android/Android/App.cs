@@ -253,6 +253,11 @@ namespace Android.App
             {
                 DeviceRecord.SubRecord("keyguard", varTag + " disabled");
             }
+
+            public void ReenableKeyguard()
+            {
+                DeviceRecord.SubRecord("keyguard", varTag + " re-enabled");
+            }
         }
     }
 }

@@ -20,6 +20,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
 
         CustomizeXAndroidSpinner picker;
         CustomizeXSpinnerAdapter adapPicker;
+        EventHandler evtPickerSelection;
 
         //先頭を除外が邪魔な時は-1にしておく
         static int selectedIndex = -1;
@@ -61,7 +62,12 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
         protected override void Dispose(bool disposing)
         {
 
-            Element.AndroidFocus -= Element_AndroidFocus;
+            if (disposing && Element != null)
+            {
+                Element.AndroidFocus -= Element_AndroidFocus;
+                Element.SelectedIndexChanged -= Element_SelectedIndexChanged;
+                Element.SelectedIndexChanged -= evtPickerSelection;
+            }
 
             base.Dispose(disposing);
 
@@ -98,7 +104,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
                     SetNativeControl(picker);
 
                     //選択位置の変更
-                    Element.SelectedIndexChanged += delegate (object s, EventArgs args)
+                    Element.SelectedIndexChanged += evtPickerSelection = delegate (object s, EventArgs args)
                      {
                          // picker is visible and we need to update the selectedIndex
                          if (Element != null && picker.SelectedItemPosition != Element.SelectedIndex)

@@ -13,6 +13,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
     {
 
         private DatePickerDialog dpd;
+        private EventHandler evtFocusPopUp;
 
         // コンストラクタ
         public CustomizeXDatePickerRenderer() : base()
@@ -26,11 +27,16 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
 
             base.OnElementChanged(e);
 
+            if (e.OldElement != null)
+            {
+                ((CustomizeXDatePicker)e.OldElement).FocusPopUp -= evtFocusPopUp;
+            }
+
             if (Control != null)
             {
 
                 //★PopUp呼び出し
-                ((CustomizeXDatePicker)Element).FocusPopUp += (sender, ea) =>
+                ((CustomizeXDatePicker)Element).FocusPopUp += evtFocusPopUp = (sender, ea) =>
                  {
 
                      SubPopUpDateSelectDialog();
@@ -73,6 +79,19 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
                 SetNativeControl(txtTemp);
 
             };
+
+        }
+
+        // デストラクタ
+        protected override void Dispose(bool disposing)
+        {
+
+            if (disposing && Element != null)
+            {
+                ((CustomizeXDatePicker)Element).FocusPopUp -= evtFocusPopUp;
+            }
+
+            base.Dispose(disposing);
 
         }
 

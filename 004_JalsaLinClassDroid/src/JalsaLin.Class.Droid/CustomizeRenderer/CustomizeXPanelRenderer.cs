@@ -52,12 +52,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
             if (pnl.BorderWidth != 0 && w > 0 && h > 0)
             {
 
-                if (ModProjectDroidVariable.bmList.Where((m) => m.Width == w && m.Height == h).Count() == 0)
-                {
-                    ModProjectDroidVariable.bmList.Add(Android.Graphics.Bitmap.CreateBitmap(w, h, Android.Graphics.Bitmap.Config.Argb8888));
-                }
-
-                bmBorder = ModProjectDroidVariable.bmList.Where((m) => m.Width == w && m.Height == h).ToList()[0];
+                bmBorder = Android.Graphics.Bitmap.CreateBitmap(w, h, Android.Graphics.Bitmap.Config.Argb8888);
 
                 cvBorder = new Android.Graphics.Canvas(bmBorder);
 

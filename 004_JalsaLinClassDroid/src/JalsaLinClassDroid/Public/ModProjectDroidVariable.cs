@@ -15,9 +15,5 @@ namespace JalsaLin.Class.Droid.Public
         public static ModLibVariable.EnmScreenOrientation EnmScreenOrientationNow;
         public static int intStatusBarHeight;
         public static bool blnIsFingerInScreen;
-        /// <summary>
-        /// Border bitmaps of the panels, one per size
-        /// </summary>
-        public static List<Bitmap> bmList = new List<Bitmap>();
     }
 }

@@ -21,8 +21,22 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
         {
             base.OnElementChanged(e);
 
-            Control.TextChanged += Control_TextChanged;
-            Control.KeyPress += Control_KeyPress;
+            if (e.OldElement != null)
+            {
+                e.OldElement.Focused -= Element_Focused;
+                e.OldElement.Unfocused -= Element_Unfocused;
+            }
+
+            if (e.NewElement == null)
+            {
+                return;
+            }
+
+            if (e.OldElement == null)
+            {
+                Control.TextChanged += Control_TextChanged;
+                Control.KeyPress += Control_KeyPress;
+            }
             if ((Element != null) && ((CustomizeXTextBoxBase)Element).SelectAllWhenFocus)
             {
                 Control.SetSelectAllOnFocus(true);
@@ -33,20 +47,26 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
 
             Control.ImeOptions = ImeAction.Next;
             Control.SetImeActionLabel("Next", ImeAction.Next);
-            Control.EditorAction += (object sender, TextView.EditorActionEventArgs args) =>
+            if (e.OldElement == null)
             {
-                ((CustomizeXTextBoxBase)Element).SubInvokeFocusNext();
-            };
+                Control.EditorAction += (object sender, TextView.EditorActionEventArgs args) =>
+                {
+                    ((CustomizeXTextBoxBase)Element).SubInvokeFocusNext();
+                };
+            }
         }
 
         protected override void Dispose(bool disposing)
         {
-            if (((CustomizeXTextBoxBase)Element).SelectAllWhenFocus)
+            if (disposing && (Element != null))
             {
-                Element.Focused -= Element_Focused;
-            }
+                if (((CustomizeXTextBoxBase)Element).SelectAllWhenFocus)
+                {
+                    Element.Focused -= Element_Focused;
+                }
 
-            Element.Unfocused -= Element_Unfocused;
+                Element.Unfocused -= Element_Unfocused;
+            }
             base.Dispose(disposing);
         }
 

@@ -40,6 +40,7 @@ namespace JalsaLin.Class.Droid
         const int PLAY_SERVICES_RESOLUTION_REQUEST = 9000;
         const string TAG = "MainActivity";
         private MeteorBroadcastReceiver mRegistrationBroadcastReceiver;
+        private KeyguardManager.KeyguardLock keyguardLock;
         private event EventHandler<MotionEvent> EventDispatchTouch;
         private event EventHandler<ScreenOrientationChangedEventArgs> EventScreenOrientationChanged;
         public EventHandler<MotionEvent> EventDispatchTouchReturn
@@ -113,7 +114,7 @@ namespace JalsaLin.Class.Droid
             ModAndroidVariable.wifiLock = ((WifiManager)GetSystemService(Context.WifiService)).CreateWifiLock(WifiMode.Full, "MyWifiLock");
             ModAndroidVariable.wifiLock.Acquire();
             KeyguardManager keyguardManager = (KeyguardManager)GetSystemService(Context.KeyguardService);
-            KeyguardManager.KeyguardLock keyguardLock = keyguardManager.NewKeyguardLock("MyKeyguardLock");
+            keyguardLock = keyguardManager.NewKeyguardLock("MyKeyguardLock");
             keyguardLock.DisableKeyguard();
 
             ModAndroidVariable.wakeLock = ((PowerManager)GetSystemService(Context.PowerService)).NewWakeLock(WakeLockFlags.Full | WakeLockFlags.AcquireCausesWakeup, "MyWakeLock");
@@ -130,6 +131,7 @@ namespace JalsaLin.Class.Droid
         {
             ModAndroidVariable.wifiLock.Release();
             ModAndroidVariable.wakeLock.Release();
+            keyguardLock.ReenableKeyguard();
 
             base.OnDestroy();
         }
@@ -264,7 +266,7 @@ namespace JalsaLin.Class.Droid
                 EventDispatchTouch(this, ev);
             }
 
-            if (ev.Action == MotionEventActions.Up)
+            if (ev.Action == MotionEventActions.Up || ev.Action == MotionEventActions.Cancel)
             {
                 ModAndroidVariable.blnIsFingerInScreen = false;
             }
