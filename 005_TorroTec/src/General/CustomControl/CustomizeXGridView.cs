@@ -29,7 +29,7 @@ namespace TorroTec.CustomControl {
 		}
 		void Layout_PropertyChanged(object sender, PropertyChangedEventArgs e) {
 			if (e.PropertyName == "Y") {
-				if (lblCheck.IsVisible && lblCheck.Parent != null && lblCheck.X!=Layout.X) {
+				if (lblCheck.IsVisible && lblCheck.Parent != null && (lblCheck.X != Layout.X || lblCheck.Y != Layout.Y + 3)) {
 					AbsoluteLayout.SetLayoutBounds(lblCheck, new Rectangle(Layout.X, Layout.Y + 3, lblCheck.Width, lblCheck.Height));
 				}
 			}
@@ -58,7 +58,7 @@ namespace TorroTec.CustomControl {
 
 		}
 		public void SubRaiseCheck() {
-			if (dgvParent != null && dgvParent.SelectedHighlight && dgvParent.Children.IndexOf(lblCheck) != -1 && dgvParent.Children.IndexOf(lblCheck) < dgvParent.Children.IndexOf(Layout)) {
+			if (dgvParent != null && dgvParent.SelectedCheck && dgvParent.Children.IndexOf(lblCheck) != -1 && dgvParent.Children.IndexOf(lblCheck) < dgvParent.Children.IndexOf(Layout)) {
 				dgvParent.RaiseChild(lblCheck);
 			}
 		}

@@ -352,7 +352,10 @@ namespace TorroTec.CustomControl
                         pnlMainLayout.Children.Insert(0, pnlHeader);
                     }
                 }
-                pnlMainLayout.Children.Add(svContainer);                
+                if (svContainer.Parent == null)
+                {
+                    pnlMainLayout.Children.Add(svContainer);
+                }
                 return pnlMainLayout;
             }
         }
@@ -380,6 +383,7 @@ namespace TorroTec.CustomControl
         public CustomizeXGridView(int intMaxColumns)
         {
             _maxColumns = intMaxColumns;
+            SubChangeSetting(new CustomizeXGridViewSetting("Default") { MaxColumns = intMaxColumns });
             SubNewExtra();
         }
 
@@ -746,12 +750,14 @@ namespace TorroTec.CustomControl
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
+                throw;
             }
             finally
             {
                 blnIsScrollBarSizeAllocating = false;
+                intStepSwitchView = 0;
             }
             if (pgMain == null)
             {
@@ -804,9 +810,9 @@ namespace TorroTec.CustomControl
             {
                 return;
             }
-            intStepSwitchView = 1;
             if (Settings.Where(m => m.Name == varSettingName).ToList().Count > 0)
             {
+                intStepSwitchView = 1;
                 CustomizeXGridViewSetting dgvsTarget = Settings.Where(m => m.Name == varSettingName).ToList()[0];
                 SubChangeSetting(dgvsTarget);
                 SubOnScrollBarSizeAllocated(true, Width, svContainer.Bounds.Height);
@@ -1065,7 +1071,7 @@ namespace TorroTec.CustomControl
                     ModGenPub.SubFindMainPage(ref pgMain, this);
                 }
 
-                if (lyRecycle.Where(m => m.Index == ItemSourceJSon.Count - 1).Count() > 0 && !blnIsScrollBarSizeAllocating && AppendResult != null && RowsCount < RecordCount && CurrentPage > 0  && pgMain != null && !pgMain.CancelToken.IsRunning)
+                if (lyRecycle.Where(m => m.Index == RowsCount - 1).Count() > 0 && !blnIsScrollBarSizeAllocating && AppendResult != null && RowsCount < RecordCount && CurrentPage > 0  && pgMain != null && !pgMain.CancelToken.IsRunning)
                 {
                     try
                     {
@@ -1093,8 +1099,9 @@ namespace TorroTec.CustomControl
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
+                throw;
             }
         }
 
@@ -1110,13 +1117,14 @@ namespace TorroTec.CustomControl
             {
                 foreach (JToken rec in (JArray)jObjUpdate.SelectToken("$.." + varTableNm))
                 {
+                    string varKeyValue = rec[varPrimaryKey].Type == JTokenType.String ? "'" + ((string)rec[varPrimaryKey]).Replace("\\", "\\\\").Replace("'", "\\'") + "'" : rec[varPrimaryKey].ToString(Formatting.None);
                     if (adStart != null)
                     {
-                        adStart((JObject)ItemSourceJSon.SelectToken("[?(@." + varPrimaryKey + " == " + rec[varPrimaryKey] + ")]"), (JObject)rec);
+                        adStart((JObject)ItemSourceJSon.SelectToken("[?(@." + varPrimaryKey + " == " + varKeyValue + ")]"), (JObject)rec);
                     }
-                    if (ItemSourceJSon.SelectToken("[?(@." + varPrimaryKey + " == " + rec[varPrimaryKey] + ")]") != null)
+                    if (ItemSourceJSon.SelectToken("[?(@." + varPrimaryKey + " == " + varKeyValue + ")]") != null)
                     {
-                        JToken itemWithThisID = ItemSourceJSon.SelectToken("[?(@." + varPrimaryKey + " == " + rec[varPrimaryKey] + ")]");
+                        JToken itemWithThisID = ItemSourceJSon.SelectToken("[?(@." + varPrimaryKey + " == " + varKeyValue + ")]");
                         foreach (var item in rec)
                         {
                             if (JsonConvert.SerializeObject(((JProperty)item).Value) != JsonConvert.SerializeObject(itemWithThisID[((JProperty)item).Name]))

@@ -185,20 +185,42 @@ namespace TorroTec.CustomControl
                             }
                         };
                     }
+                    if (e.NewStartingIndex <= intTabIndex)
+                    {
+                        intTabIndex += e.NewItems.Count;
+                    }
                     break;
                 case NotifyCollectionChangedAction.Remove:
                     foreach (Public.CustomizeXTabPagesCollection cls in e.OldItems)
                     {
                         pnlTabHeader.Children.Remove((CustomizeXButton)cls.TabHeaderButton);
+                        pnlTabBody.Children.Remove(cls.View);
                     }
+                    if (e.OldStartingIndex < intTabIndex)
+                    {
+                        intTabIndex -= e.OldItems.Count;
+                    }
+                    else if (e.OldStartingIndex == intTabIndex)
+                    {
+                        intTabIndex = -1;
+                        if (TabPages.Count > 0)
+                        {
+                            SubSwitchTab(Math.Min(e.OldStartingIndex, TabPages.Count - 1) + 1);
+                        }
+                    }
+                    break;
+                case NotifyCollectionChangedAction.Reset:
+                    pnlTabHeader.Children.Clear();
+                    pnlTabBody.Children.Clear();
+                    intTabIndex = -1;
                     break;
             }
         }
 
         private void PnlTabBody_SwipeUp(object sender, EventArgs e)
         {
-            if (TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.UpDown
-                || TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRightUpDown)
+            if (SelectedTabPage?.SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.UpDown
+                || SelectedTabPage?.SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRightUpDown)
             {
                 SubSwitchTab(-1);
             }
@@ -206,8 +228,8 @@ namespace TorroTec.CustomControl
 
         private void PnlTabBody_SwipeRight(object sender, EventArgs e)
         {
-            if (TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRight
-                || TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRightUpDown)
+            if (SelectedTabPage?.SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRight
+                || SelectedTabPage?.SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRightUpDown)
             {
                 SubSwitchTab(-1);
             }
@@ -215,8 +237,8 @@ namespace TorroTec.CustomControl
 
         private void PnlTabBody_SwipeDown(object sender, EventArgs e)
         {
-            if (TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.UpDown
-                || TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRightUpDown)
+            if (SelectedTabPage?.SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.UpDown
+                || SelectedTabPage?.SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRightUpDown)
             {
                 SubSwitchTab(1);
             }
@@ -224,8 +246,8 @@ namespace TorroTec.CustomControl
 
         private void PnlTabBody_SwipeLeft(object sender, EventArgs e)
         {
-            if (TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRight
-                || TabPages[intTabIndex].SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRightUpDown)
+            if (SelectedTabPage?.SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRight
+                || SelectedTabPage?.SwipeBehaviour == ModLibVariable.EnmTabControlSwipeBehaviour.LeftRightUpDown)
             {
                 SubSwitchTab(1);
             }
