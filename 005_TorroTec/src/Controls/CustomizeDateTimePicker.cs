@@ -100,7 +100,10 @@ namespace TorroTec.CustomControl
                 if (value != null)
                 {
                     if (value is JToken)
-                        this.DateTime = (DateTime)(value as JValue).Value;
+                    {
+                        if ((value as JToken).Type == JTokenType.Date || (value as JToken).Type == JTokenType.String)
+                            this.DateTime = (DateTime)(value as JToken);
+                    }
                     else if (value is string)
                         this.DateTime = DateTime.Parse(value.ToString());
                     else

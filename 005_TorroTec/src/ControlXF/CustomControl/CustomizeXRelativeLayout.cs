@@ -119,9 +119,9 @@ namespace TorroTec.CustomControl
             Xamarin.Forms.View vw1 = null;
             foreach (Xamarin.Forms.View vw in this.Children)
             {
-                if (vw is PeldaVia.Interface.InterFillControl)
+                if (vw is PeldaVia.Interface.InterFillControl || vw is PeldaVia.Interface.InterContainerControl)
                 {
-                    if (((PeldaVia.Interface.InterFillControl)vw).DatabaseFieldName == varDatabaseFieldName)
+                    if (vw is PeldaVia.Interface.InterFillControl && ((PeldaVia.Interface.InterFillControl)vw).DatabaseFieldName == varDatabaseFieldName)
                     {
                         vw1 = vw;
                     }

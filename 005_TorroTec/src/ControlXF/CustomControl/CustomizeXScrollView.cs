@@ -172,7 +172,7 @@ namespace TorroTec.CustomControl
             }
             else
             {
-                return null;
+                return ovwResult;
             }
         }
         public View FntFindMeteorControl(string varDatabaseFieldName)

@@ -53,12 +53,8 @@ namespace TorroTec.CustomControl
             get { return base.Time; }
             set
             {
-                TimeSpan dtOldOne = base.Time;
+                oldTimeScreen = base.Time;
                 base.Time = value;
-                if (EventTimeChanged != null)
-                {
-                    EventTimeChanged(this, new TimeChangedEventArgs(dtOldOne, value));
-                }
             }
         }
         #endregion

@@ -216,9 +216,9 @@ namespace TorroTec.CustomControl
             View obj = null;
             foreach (View i in Children)
             {
-                if (i is Interface.InterFillControl)
+                if (i is Interface.InterFillControl || i is Interface.InterContainerControl)
                 {
-                    if ((i as Interface.InterFillControl).DatabaseFieldName == varDatabaseFieldName)
+                    if (i is Interface.InterFillControl && (i as Interface.InterFillControl).DatabaseFieldName == varDatabaseFieldName)
                     {
                         obj = i;
                     }

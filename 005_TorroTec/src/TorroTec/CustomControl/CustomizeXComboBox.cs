@@ -247,7 +247,7 @@ namespace TorroTec.CustomControl
             {
                 for (int i = 0; i <= Items.Count - 1; i++)
                 {
-                    if (Items[i] == ((JValue)objValue).Value.ToString())
+                    if (Items[i] == objValue.ToString())
                     {
                         return i;
                     }
@@ -260,7 +260,7 @@ namespace TorroTec.CustomControl
                 {
                     if (JArrSource[i][ValueMember] != null)
                     {
-                        if (JArrSource[i][ValueMember].Equals((JValue)objValue))
+                        if (JArrSource[i][ValueMember].Equals(JToken.FromObject(objValue)))
                         {
                             return i;
                         }

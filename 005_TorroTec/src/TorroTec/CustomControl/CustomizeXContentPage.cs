@@ -122,6 +122,10 @@ namespace TorroTec.CustomControl
                 } else if(value is CustomizeXScrollView){
                     Xamarin.Forms.Layout<View> vCntentControl = (Xamarin.Forms.Layout<View>)((CustomizeXScrollView)value).Content;
                 }
+                if (vValue != null)
+                {
+                    rlContent.Children.Remove(vValue);
+                }
                 vValue = value;
                 rlContent.Children.Add(value,
                     Constraint.Constant(0),

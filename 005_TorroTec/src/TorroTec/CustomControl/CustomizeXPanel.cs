@@ -572,7 +572,7 @@ namespace TorroTec.CustomControl
                 }
 
 
-                if (v is InterContainerControl)
+                if (v is InterContainerControl && v.IsEnabled && v.IsVisible)
                 {
                     var vLst = (v as InterContainerControl).FntFindFocusableControl();
                     foreach (View vForm in vLst)

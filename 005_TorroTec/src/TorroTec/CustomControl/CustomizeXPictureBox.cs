@@ -163,6 +163,7 @@ namespace TorroTec.CustomControl
             else
             {
                 this.Source = null;
+                varImageUrl = "";
             }
         }
 
