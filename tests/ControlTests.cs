@@ -83,10 +83,16 @@ namespace GARMENIX.Tests
         {
             CustomizeXPictureBox pic = new CustomizeXPictureBox();
             pic.FillControlValue = "item1.png";
-            await Task.Delay(800);
+            for (int i = 0; i < 50 && (string)pic.FillControlValue != "item1.png"; i++)
+            {
+                await Task.Delay(100);
+            }
             Assert.Equal("item1.png", pic.FillControlValue);
             pic.SubClearControl();
-            await Task.Delay(800);
+            for (int i = 0; i < 50 && (pic.Source != null || (string)pic.FillControlValue != ""); i++)
+            {
+                await Task.Delay(100);
+            }
             Assert.Null(pic.Source);
             Assert.Equal("", pic.FillControlValue);
         }
