@@ -157,6 +157,8 @@ namespace TorroTec.CustomControl
                 blnShowDate = value;
                 if (value == false && Children.Contains(dtpDate))
                     Children.Remove(dtpDate);
+                else if (value && !Children.Contains(dtpDate))
+                    Children.Insert(0, dtpDate);
             }
         }
 
@@ -172,6 +174,8 @@ namespace TorroTec.CustomControl
                 blnShowTime = value;
                 if (value == false && Children.Contains(dtpTime))
                     Children.Remove(dtpTime);
+                else if (value && !Children.Contains(dtpTime))
+                    Children.Add(dtpTime);
             }
         }
 

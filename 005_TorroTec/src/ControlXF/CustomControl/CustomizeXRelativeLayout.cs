@@ -80,7 +80,7 @@ namespace TorroTec.CustomControl
             bool blnBingo = false;
             foreach (Xamarin.Forms.View vw in this.Children)
             {
-                if (blnBingo || ctrl == null)
+                if ((blnBingo || ctrl == null) && (!blnVisibleOnly || vw.IsVisible))
                 {
                     return vw;
                 }

@@ -171,7 +171,7 @@ namespace TorroTec.CustomControl
             bool blnNextView = false;
             foreach (View i in Children)
             {
-                if (blnNextView || ctrl == null)
+                if ((blnNextView || ctrl == null) && (!blnVisibleOnly || i.IsVisible))
                 {
                     return i;
                 }

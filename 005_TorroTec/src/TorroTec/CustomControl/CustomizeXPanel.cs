@@ -172,6 +172,7 @@ namespace TorroTec.CustomControl
         #region "Sub New and Destroy Function"
         protected override void OnParentSet()
         {
+            base.OnParentSet();
         }
 
         protected override void InvalidateLayout()

@@ -318,7 +318,7 @@ namespace TorroTec.CustomControl
                 else
                 {
                     this.SizeRequestClient.CancelPendingRequests();
-                    this.SizeRequestClient.Request.Dispose();
+                    this.SizeRequestClient.Request?.Dispose();
                 }
             }
             catch (Exception ex)

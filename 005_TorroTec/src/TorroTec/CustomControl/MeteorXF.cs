@@ -229,6 +229,7 @@ namespace TorroTec.CustomControl
             {
                 if (value != base.Text)
                 {
+                    varOldText = Text;
                     base.Text = value;
 
                     if (EventTextChanged !=null)
