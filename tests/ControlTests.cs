@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
+using PeldaVia.Public;
 using TorroTec.CustomControl;
 using Xamarin.Forms;
 using Xunit;
@@ -58,6 +59,14 @@ namespace GARMENIX.Tests
             cmbState.SelectedIndex = 0;
             cmbState.FillControlValue = objValue;
             Assert.Equal(1, cmbState.SelectedIndex);
+        }
+
+        [Fact]
+        public void NumericUpDownFilledFromJsonNullShowsZero()
+        {
+            CustomizeXNumericUpDown nudQty = new CustomizeXNumericUpDown { DatabaseFieldName = "decQty" };
+            ModLibPublic.SubFillControl(JObject.Parse("{\"decQty\":null}"), null, null, nudQty);
+            Assert.Equal(0, nudQty.FillControlValue);
         }
 
         [Fact]

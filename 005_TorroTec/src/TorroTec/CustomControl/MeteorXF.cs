@@ -645,7 +645,7 @@ namespace TorroTec.CustomControl
             }
             set
             {
-                Text = SubFormat(value.ToString());
+                Text = SubFormat(Convert.ToString(value));
             }
         }
         public CustomizeXNumericUpDown() : base()
