@@ -100,7 +100,10 @@ namespace TorroTec.CustomControl
                 if (value != null)
                 {
                     if (value is JToken)
-                        this.DateTime = (DateTime)(value as JValue).Value;
+                    {
+                        if ((value as JToken).Type == JTokenType.Date || (value as JToken).Type == JTokenType.String)
+                            this.DateTime = (DateTime)(value as JToken);
+                    }
                     else if (value is string)
                         this.DateTime = DateTime.Parse(value.ToString());
                     else
@@ -154,6 +157,8 @@ namespace TorroTec.CustomControl
                 blnShowDate = value;
                 if (value == false && Children.Contains(dtpDate))
                     Children.Remove(dtpDate);
+                else if (value && !Children.Contains(dtpDate))
+                    Children.Insert(0, dtpDate);
             }
         }
 
@@ -169,6 +174,8 @@ namespace TorroTec.CustomControl
                 blnShowTime = value;
                 if (value == false && Children.Contains(dtpTime))
                     Children.Remove(dtpTime);
+                else if (value && !Children.Contains(dtpTime))
+                    Children.Add(dtpTime);
             }
         }
 

@@ -80,7 +80,7 @@ namespace TorroTec.CustomControl
             bool blnBingo = false;
             foreach (Xamarin.Forms.View vw in this.Children)
             {
-                if (blnBingo || ctrl == null)
+                if ((blnBingo || ctrl == null) && (!blnVisibleOnly || vw.IsVisible))
                 {
                     return vw;
                 }
@@ -119,9 +119,9 @@ namespace TorroTec.CustomControl
             Xamarin.Forms.View vw1 = null;
             foreach (Xamarin.Forms.View vw in this.Children)
             {
-                if (vw is PeldaVia.Interface.InterFillControl)
+                if (vw is PeldaVia.Interface.InterFillControl || vw is PeldaVia.Interface.InterContainerControl)
                 {
-                    if (((PeldaVia.Interface.InterFillControl)vw).DatabaseFieldName == varDatabaseFieldName)
+                    if (vw is PeldaVia.Interface.InterFillControl && ((PeldaVia.Interface.InterFillControl)vw).DatabaseFieldName == varDatabaseFieldName)
                     {
                         vw1 = vw;
                     }

@@ -172,6 +172,7 @@ namespace TorroTec.CustomControl
         #region "Sub New and Destroy Function"
         protected override void OnParentSet()
         {
+            base.OnParentSet();
         }
 
         protected override void InvalidateLayout()
@@ -572,7 +573,7 @@ namespace TorroTec.CustomControl
                 }
 
 
-                if (v is InterContainerControl)
+                if (v is InterContainerControl && v.IsEnabled && v.IsVisible)
                 {
                     var vLst = (v as InterContainerControl).FntFindFocusableControl();
                     foreach (View vForm in vLst)

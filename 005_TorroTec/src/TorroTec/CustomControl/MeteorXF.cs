@@ -229,6 +229,7 @@ namespace TorroTec.CustomControl
             {
                 if (value != base.Text)
                 {
+                    varOldText = Text;
                     base.Text = value;
 
                     if (EventTextChanged !=null)
@@ -644,7 +645,7 @@ namespace TorroTec.CustomControl
             }
             set
             {
-                Text = SubFormat(value.ToString());
+                Text = SubFormat(Convert.ToString(value));
             }
         }
         public CustomizeXNumericUpDown() : base()
