@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using JalsaLin.Pages;
 using PhoneDevice;
 using Xamarin.Forms;
 using Xunit;
@@ -124,6 +125,13 @@ namespace GARMENIX.Tests
                 phn.SubTap("Edit");
                 phn.SubType("varCurrPassword", "old12345");
                 phn.SubType("varNewPassword", "new12345");
+                phn.SubType("varRepeatPassword", "new99999");
+                phn.SubTap("Save");
+                Assert.Contains("Password not match.", phn.FntScreen());
+                Assert.DoesNotContain(phn.Posted, p => p.Contains("SubForUserPasswordUpdate"));
+                phn.SubTap("Edit");
+                phn.SubType("varCurrPassword", "old12345");
+                phn.SubType("varNewPassword", "new12345");
                 phn.SubType("varRepeatPassword", "new12345");
                 phn.SubTap("Save");
                 Assert.Contains("frmRegisterDevice", phn.FntScreen());
@@ -143,6 +151,9 @@ namespace GARMENIX.Tests
                 string varDemo = phn.FntScreen();
                 Assert.Contains("== frmDemo: Demo ==", varDemo);
                 Assert.Contains("@varFullNm \"Jane Doe\"", varDemo);
+                phn.SubType("Address Line 3", "Seksyen 7");
+                Assert.Contains("TextBox @charAddr2 \"\" (Address Line 2)", phn.FntScreen());
+                Assert.Contains("TextBox @charAddr3 \"Seksyen 7\" (Address Line 3)", phn.FntScreen());
                 phn.SubMenu();
                 phn.SubTap("Settings");
                 phn.SubTap("Open(Admin Only)");
@@ -155,6 +166,37 @@ namespace GARMENIX.Tests
                 string varSaved = phn.FntScreen();
                 Assert.Contains("* status bar: #FF1A237E", varSaved);
                 Assert.Contains("Setting Saved Successfully!", varSaved);
+            }
+        }
+
+        [Fact]
+        public void SettingsShowTheirOwnRowWhereAnotherSettingsFormSavedFirst()
+        {
+            using (AccountTests.clsPhone phn = new AccountTests.clsPhone(svr.Port))
+            {
+                phn.FntLogin("clerk", "clerk123");
+                new FrmSetting().SendAppearing();
+                phn.SubSettle();
+                phn.SubMenu();
+                phn.SubTap("Settings");
+                SubPick(phn, "varUnitPriceDisplayDatabaseFieldName", "Selling Price 2");
+                SubToolbar(phn, "Save");
+                phn.SubMenu();
+                phn.SubTap("Inventory");
+                phn.SubMenu();
+                phn.SubTap("Settings");
+                Assert.Contains("@varUnitPriceDisplayDatabaseFieldName \"Selling Price 2\"", phn.FntScreen());
+            }
+        }
+
+        [Fact]
+        public void ListDesignEndsItsRefreshWhenShown()
+        {
+            using (new AccountTests.clsPhone(svr.Port))
+            {
+                FrmListDesign frmList = new FrmListDesign();
+                frmList.SendAppearing();
+                Assert.False(((StackLayout)frmList.Content).Children.OfType<ListView>().Single().IsRefreshing);
             }
         }
 

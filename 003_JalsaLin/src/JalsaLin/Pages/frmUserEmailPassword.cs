@@ -40,10 +40,20 @@ namespace JalsaLin.Pages
             CustomizeXPanel pnlCurrEmail = (pnl.FntFindControlByID("pnlCurrEmail") as CustomizeXPanel);
             CustomizeXPanel pnlNewEmail = (pnl.FntFindControlByID("pnlNewEmail") as CustomizeXPanel);
             CustomizeXTextBox txtCurrPassword = (pnl.FntFindControlByID("txtCurrPassword") as CustomizeXTextBox);
+            CustomizeXTextBox txtNewPassword = (pnl.FntFindControlByID("txtNewPassword") as CustomizeXTextBox);
+            CustomizeXTextBox txtRepeatPassword = (pnl.FntFindControlByID("txtRepeatPassword") as CustomizeXTextBox);
 
             pnlCurrEmail.IsVisible = true;
             pnlNewEmail.IsVisible = false;
-            if (txtCurrPassword.Text == ModLibVariable.charPassword)
+            if (txtCurrPassword.Text != ModLibVariable.charPassword)
+            {
+                cpgUserEmailPassword.MessageControl.SubSetMessage("Warning", "Current password is incorrect.", ModLibVariable.EnmMessageType.Standard, true);
+            }
+            else if (txtNewPassword.Text != txtRepeatPassword.Text)
+            {
+                cpgUserEmailPassword.MessageControl.SubSetMessage("Warning", "Password not match.", ModLibVariable.EnmMessageType.Standard, true);
+            }
+            else
             {
                 SubSavePassword(pnl, "SubForUserPasswordUpdate", "MeteorGeneral.clsMasUser");
             }

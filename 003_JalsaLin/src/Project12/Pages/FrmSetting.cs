@@ -114,7 +114,7 @@ namespace JalsaLin.Pages {
         protected virtual void SubLoadData() {
             try {
                 var clsDBModel = ModLibVariable.SQLiteDatabase.SubProcessData(
-                    ModLibVariable.EnmQueryType.Select, "Setting");
+                    ModLibVariable.EnmQueryType.Select, "Setting", null, new ObservableCollection<string> { SQLiteFieldName }, new ObservableCollection<object> { SQLiteSettingName });
 
                 if (clsDBModel.Count > 0) {
                     ModLibPublic.SubFillControl(JObject.Parse(clsDBModel[0].varJsonData), null, null, Content);

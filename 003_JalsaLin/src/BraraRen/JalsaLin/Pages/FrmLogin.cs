@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Newtonsoft.Json.Linq;
@@ -267,7 +270,7 @@ namespace JalsaLin.Pages
         {
             try
             {
-                ModLibVariable.ServiceUrl = (string)cmbServiceUrl.FillControlValue;
+                ModLibVariable.ServiceUrl = (string)cmbServiceUrl.FillControlValue ?? ServiceUrl;
                 var Page = new frmForgotPassword();
                 await Navigation.PushAsync(Page);
             }
@@ -284,7 +287,7 @@ namespace JalsaLin.Pages
         {
             try
             {
-                ModLibVariable.ServiceUrl = (string)cmbServiceUrl.FillControlValue;
+                ModLibVariable.ServiceUrl = (string)cmbServiceUrl.FillControlValue ?? ServiceUrl;
                 await Navigation.PushAsync(RegisterPage);
             }
             catch (Exception ex)
@@ -470,8 +473,8 @@ namespace JalsaLin.Pages
         {
             try
             {
-                //if its demo account doesn't need to provide select Service URL, its come directly to service URL
-                ModLibVariable.ServiceUrl = !blnIsDemoLogin ? (string)cmbServiceUrl.FillControlValue : "http://service.example/";
+                //if its demo account doesn't need to provide select Service URL, its come directly to service URL; with no service listed, the setting url stays
+                ModLibVariable.ServiceUrl = !blnIsDemoLogin ? (string)cmbServiceUrl.FillControlValue ?? ServiceUrl : "http://service.example/";
                 //all user validation action function
                 await ModGenPub.SubLoadAllInfo(varTableNameEntry, varFunctionName, varClassName, pnlLoginPanel, (string)txtUserID.FillControlValue, (string)txtPassword.FillControlValue, this);
 
@@ -649,6 +652,8 @@ namespace JalsaLin.Pages
                         objLogin.Add(FillControl.DatabaseFieldName, FillControl.FillControlValue.ToString());
                     }
                 }
+                //the password is kept encrypted, never as typed
+                objLogin[txtPassword.DatabaseFieldName] = FntProtectPassword(charPassword);
 
                 ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.Insert, "Login", objLogin.ToString());
             }
@@ -668,11 +673,13 @@ namespace JalsaLin.Pages
                     var gotLogin = ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.Select, "Login");
                     if (gotLogin.Count > 0)
                     {
+                        JObject jLogin = JObject.Parse(gotLogin[0].varJsonData);
+                        jLogin[txtPassword.DatabaseFieldName] = FntUnprotectPassword((string)jLogin[txtPassword.DatabaseFieldName]);
                         btnLogin.IsEnabled = false;
                         txtUserID.IsEnabled = false;
                         txtPassword.IsEnabled = false;
 
-                        ModLibPublic.SubFillControl(JObject.Parse(gotLogin[0].varJsonData), null, () =>
+                        ModLibPublic.SubFillControl(jLogin, null, () =>
                          {
                              btnLogin_Clicked(btnLogin, new EventArgs());
                          }, (View)Content);
@@ -685,6 +692,55 @@ namespace JalsaLin.Pages
             {
                 MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.MessageBoxOnly);
             }
+        }
+
+        /// <summary>Encrypts the password of the saved login (AES-GCM) with the key of this installation.</summary>
+        /// <returns>The nonce, tag and cipher text in Base64.</returns>
+        private static string FntProtectPassword(string charPassword)
+        {
+            byte[] arrNonce = RandomNumberGenerator.GetBytes(AesGcm.NonceByteSizes.MaxSize);
+            byte[] arrPlain = Encoding.UTF8.GetBytes(charPassword);
+            byte[] arrTag = new byte[AesGcm.TagByteSizes.MaxSize];
+            byte[] arrCipher = new byte[arrPlain.Length];
+            using (AesGcm aesGcm = new AesGcm(FntLoginKey(), arrTag.Length))
+            {
+                aesGcm.Encrypt(arrNonce, arrPlain, arrCipher, arrTag);
+            }
+            return Convert.ToBase64String(arrNonce.Concat(arrTag).Concat(arrCipher).ToArray());
+        }
+
+        /// <summary>Decrypts the password of the saved login (see FntProtectPassword).</summary>
+        private static string FntUnprotectPassword(string charProtected)
+        {
+            byte[] arrData = Convert.FromBase64String(charProtected);
+            int intNonce = AesGcm.NonceByteSizes.MaxSize;
+            int intTag = AesGcm.TagByteSizes.MaxSize;
+            byte[] arrPlain = new byte[arrData.Length - intNonce - intTag];
+            using (AesGcm aesGcm = new AesGcm(FntLoginKey(), intTag))
+            {
+                aesGcm.Decrypt(arrData.Take(intNonce).ToArray(), arrData.Skip(intNonce + intTag).ToArray(), arrData.Skip(intNonce).Take(intTag).ToArray(), arrPlain);
+            }
+            return Encoding.UTF8.GetString(arrPlain);
+        }
+
+        /// <summary>The key of the saved login: made once per installation and kept in the app's own data folder, apart from the local database.</summary>
+        private static byte[] FntLoginKey()
+        {
+            string varKeyFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "JalsaLinLogin.key");
+            if (!File.Exists(varKeyFile))
+            {
+                string varNewFile = varKeyFile + "." + Guid.NewGuid().ToString("N");
+                File.WriteAllBytes(varNewFile, RandomNumberGenerator.GetBytes(32));
+                try
+                {
+                    File.Move(varNewFile, varKeyFile);
+                }
+                catch (IOException)
+                {
+                    File.Delete(varNewFile); //made at the same time elsewhere: that one is kept
+                }
+            }
+            return File.ReadAllBytes(varKeyFile);
         }
 
         /// <summary>Subs the login success.</summary>

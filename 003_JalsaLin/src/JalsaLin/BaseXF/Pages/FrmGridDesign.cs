@@ -48,8 +48,8 @@ namespace JalsaLin.Pages
                 lblTitle.SetBinding(Label.TextProperty, "Title");
                 lblDesc.SetBinding(Label.TextProperty, "Desc");
 
-                Children.Add(lblTitle, new Rectangle(0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize), AbsoluteLayoutFlags.PositionProportional);
-                Children.Add(lblDesc, new Rectangle(0.5, 0.5, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize), AbsoluteLayoutFlags.PositionProportional);
+                Children.Add(lblTitle, new Rectangle(0.5, 0.3, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize), AbsoluteLayoutFlags.PositionProportional);
+                Children.Add(lblDesc, new Rectangle(0.5, 0.7, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize), AbsoluteLayoutFlags.PositionProportional);
             }
         }
     }

@@ -53,6 +53,13 @@ namespace JalsaLin.Pages
             };
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            vwItemList.EndRefresh();
+        }
+
         private void Tbi0_Clicked(object sender, EventArgs e)
         {
             if (txtSearchBar.HeightRequest == intSearchBarHeight)

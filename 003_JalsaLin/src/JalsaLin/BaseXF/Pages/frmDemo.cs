@@ -48,7 +48,7 @@ namespace JalsaLin.Pages
                     ModGenPub.FntBuildFormGroup("Address", (new List<View> {
                         ModGenPub.FntBuildFormTextBox("Address Line 1", "charAddr1", "Some Address information", FontAwesome.FAHome, "", true),
                         ModGenPub.FntBuildFormTextBox("Address Line 2", "charAddr2", null, FontAwesome.FAHome, "", true),
-                        ModGenPub.FntBuildFormTextBox("Address Line 3", "charAddr2", null, FontAwesome.FAHome, "", true),
+                        ModGenPub.FntBuildFormTextBox("Address Line 3", "charAddr3", null, FontAwesome.FAHome, "", true),
                     })),
                     ModGenPub.FntBuildGroupRowPanel(FontAwesome.FA500px, "Date of Birth", vwPanel),
 

@@ -116,7 +116,7 @@ namespace JalsaLin.Pages
         /// </summary>
         /// <param name="sender">THE OBJECT THAT SENT THEIR RESPECTIVE EVENT, SHOULD CAST TO ITS RESPECTIVE CONTROL TYPE OR BASE TYPE</param>
         /// <param name="e">HOLDER FOR EVENTARGS PROPERTIES OR ANYTHINGS</param>
-        protected virtual void btnRegisterNow_Click(object sender, EventArgs e)
+        protected virtual async void btnRegisterNow_Click(object sender, EventArgs e)
         {
             var btnControl= sender as CustomizeXButton;
 
@@ -128,7 +128,7 @@ namespace JalsaLin.Pages
                 else
                     return;
 
-                SubBeforeSaveData();
+                await SubBeforeSaveData();
             }
             catch (Exception ex)
             {
@@ -145,7 +145,7 @@ namespace JalsaLin.Pages
         /// <summary>
         /// THIS SUB PROCEDURE IS USED FOR VALIDATION PURPOSE BEFORE SAVING THE DATA
         /// </summary>
-        protected virtual async void SubBeforeSaveData()
+        protected virtual async Task SubBeforeSaveData()
         {
             var tctMain = Content as CustomizeXTabControl;
             var pnlControls = PanelContainer.Children[0] as CustomizeXPanel;

@@ -164,9 +164,9 @@ namespace JalsaLin.Pages
                 pnl.IsVisible = false;
                 (pnlForgotPassword.FntFindControlByID("pnlPassword") as CustomizeXPanel).IsVisible = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                MessageControl.SubSetMessage("Warning", "Invalid verification code. Please try again.", ModLibVariable.EnmMessageType.Warning, true);
+                MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Warning, true);
             }
 
 
@@ -209,7 +209,8 @@ namespace JalsaLin.Pages
             var newPassword = (pnl.FntFindControlByID("txtNewPassword") as CustomizeXTextBox).Text;
             try
             {
-                pnl.Children.Add(new CustomizeXLabel() { DatabaseFieldName = "intUserIDChangePassword", IsVisible = false, FillControlValue = jData1[0][0]["intUserID"].ToString() });
+                pnl.Children.Remove(pnl.FntFindControlByID("lblUserIDChangePassword"));
+                pnl.Children.Add(new CustomizeXLabel() { BaseID = "lblUserIDChangePassword", DatabaseFieldName = "intUserIDChangePassword", IsVisible = false, FillControlValue = jData1[0][0]["intUserID"].ToString() });
                 if (password==newPassword)
                 {
                     await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.NonQuery, new ObservableCollection<string> { "True" },

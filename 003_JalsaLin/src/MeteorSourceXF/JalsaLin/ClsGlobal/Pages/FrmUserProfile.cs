@@ -406,8 +406,10 @@ namespace JalsaLin.Pages
         {
             try
             {
+                pnl.Children.Remove(pnl.FntFindControlByID("lblUserIDUpdate"));
                 pnl.Children.Add(new CustomizeXLabel
                 {
+                    BaseID = "lblUserIDUpdate",
                     DatabaseFieldName = "intUserID",
                     FillControlValue = UserInfo[0]["intUserID"].ToString(),
                     IsVisible = false
