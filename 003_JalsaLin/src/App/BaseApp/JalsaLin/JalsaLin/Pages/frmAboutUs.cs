@@ -101,9 +101,9 @@ namespace JalsaLin.Pages
                 this.Children.Add(new CustomizeXLabel() { Theme = ModLibVariable.EnmThemeOption.FormSubHeader, Text = "GuildLine/Help :" });
                 this.Children.Add(lblHelpLink);
 
-                lblAddress1.TextChanged += (sender, e) => { lblAddressToShow.Text = (lblAddress1.Text + ", " + lblCity.Text + ", " + lblPostCode.Text).Replace(",,", ","); };
-                lblCity.TextChanged += (sender, e) => { lblAddressToShow.Text = (lblAddress1.Text + ", " + lblCity.Text + ", " + lblPostCode.Text).Replace(",,", ","); };
-                lblPostCode.TextChanged += (sender, e) => { lblAddressToShow.Text = (lblAddress1.Text + ", " + lblCity.Text + ", " + lblPostCode.Text).Replace(",,", ","); };
+                lblAddress1.TextChanged += (sender, e) => { lblAddressToShow.Text = (lblAddress1.Text + ", " + lblCity.Text + ", " + lblPostCode.Text).Replace(", ,", ","); };
+                lblCity.TextChanged += (sender, e) => { lblAddressToShow.Text = (lblAddress1.Text + ", " + lblCity.Text + ", " + lblPostCode.Text).Replace(", ,", ","); };
+                lblPostCode.TextChanged += (sender, e) => { lblAddressToShow.Text = (lblAddress1.Text + ", " + lblCity.Text + ", " + lblPostCode.Text).Replace(", ,", ","); };
 
                 lblAddressToShow.Clicked += LblAddress_Clicked;
                 lblOfficePhone.Clicked += LblOfficePhone_Clicked;
