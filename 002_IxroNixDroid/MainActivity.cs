@@ -23,7 +23,7 @@ namespace IxroNix.Droid
                 base.OnCreate(bundle);
                 ModGARMENIXPublic.SubGARMENIXInitalCode();
             }
-            catch (Exception ak) { throw ak; }
+            catch (Exception ex) { throw ex; }
         }
 
         public override JalsaLin.App FntCreateApplication()
