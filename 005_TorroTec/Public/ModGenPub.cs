@@ -138,7 +138,7 @@ namespace TorroTec.Public
                             pgInterface: pgThis,
                             ctsToken: pgThis.CancelToken,
                             varServiceUrl: "",
-                            varLayoutOrientation: default(ModLibVariable.EnmRetrieveDataBehaviour),
+                            enmRetrieveDataBehaviour: default(ModLibVariable.EnmRetrieveDataBehaviour),
                             varLoginID: new ObservableCollection<string>() { null },
                             varTableName: new ObservableCollection<string>() { "InsertUpdate" },
                             varTableAlias: new ObservableCollection<string>() { null },
@@ -959,7 +959,7 @@ namespace TorroTec.Public
 
                 lst = await ModLibPublic.FntGeneralRetrieveData(
                             pgInterface: cpg, ctsToken: cpg.CancelToken, varServiceUrl: "",
-                            varLayoutOrientation: default(ModLibVariable.EnmRetrieveDataBehaviour),
+                            enmRetrieveDataBehaviour: default(ModLibVariable.EnmRetrieveDataBehaviour),
                             varLoginID: new ObservableCollection<string>(){ "true", null, "true" },
                             varTableName: new ObservableCollection<string>() { varTableNameEntry, "SearchProperty", "SearchProperty" },
                             varTableAlias: new ObservableCollection<string>() { null, "blnHaveAR,varKeys", null },

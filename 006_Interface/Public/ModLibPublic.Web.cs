@@ -27,7 +27,7 @@ namespace PeldaVia.Public
         private const string OfflineTable = "OfflineData";
 
         public static async Task<ObservableCollection<JArray>> FntGeneralRetrieveData(InterPage pgInterface, clsCustomizeCTS ctsToken, string varServiceUrl,
-            ModLibVariable.EnmRetrieveDataBehaviour varLayoutOrientation, ObservableCollection<string> varLoginID, ObservableCollection<string> varTableName,
+            ModLibVariable.EnmRetrieveDataBehaviour enmRetrieveDataBehaviour, ObservableCollection<string> varLoginID, ObservableCollection<string> varTableName,
             ObservableCollection<string> varTableAlias, ObservableCollection<string> varFieldValue, ObservableCollection<string> varSubMethodNm,
             ObservableCollection<string> varClassNm, ObservableCollection<string> varCharUserID, ObservableCollection<string> varCharPassword,
             ObservableCollection<int> varIntRole, ObservableCollection<string> varIntDepartment, ObservableCollection<int> varIntPageNum,
@@ -56,7 +56,7 @@ namespace PeldaVia.Public
                     };
                     var varOfflineNm = FntAt(varClassNm, i) + "." + FntAt(varSubMethodNm, i);
                     JArray jRows;
-                    if (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.OfflineOnly)
+                    if (enmRetrieveDataBehaviour == ModLibVariable.EnmRetrieveDataBehaviour.OfflineOnly)
                     {
                         jRows = FntOfflineRows(varOfflineNm, arrPanel, jBody);
                     }
@@ -66,20 +66,20 @@ namespace PeldaVia.Public
                         {
                             jRows = await FntPost(varServiceUrl, "api/" + FntAt(varClassNm, i) + "/" + FntAt(varSubMethodNm, i), jBody, ctsToken);
                         }
-                        catch (HttpRequestException) when (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.OnlineFirst)
+                        catch (HttpRequestException) when (enmRetrieveDataBehaviour == ModLibVariable.EnmRetrieveDataBehaviour.OnlineFirst)
                         {
                             jRows = FntOfflineRows(varOfflineNm, arrPanel, jBody);
                         }
-                        catch (Exception ex) when (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.Normal && pgInterface != null && !(ex is HttpRequestException) && ctsToken?.IsCancellationRequested != true)
+                        catch (Exception ex) when (enmRetrieveDataBehaviour == ModLibVariable.EnmRetrieveDataBehaviour.Normal && pgInterface != null && !(ex is HttpRequestException) && ctsToken?.IsCancellationRequested != true)
                         {
                             pgInterface.MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Warning);
                             jRows = new JArray();
                         }
-                        if (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.OnlineFirst || !string.IsNullOrEmpty(FntAt(varFieldValueNumType, i)))
+                        if (enmRetrieveDataBehaviour == ModLibVariable.EnmRetrieveDataBehaviour.OnlineFirst || !string.IsNullOrEmpty(FntAt(varFieldValueNumType, i)))
                         {
                             SubSaveOfflineRows(varOfflineNm, FntAt(varFieldValueNumType, i), jRows);
                         }
-                        if (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.Single && jRows.Count == 1)
+                        if (enmRetrieveDataBehaviour == ModLibVariable.EnmRetrieveDataBehaviour.Single && jRows.Count == 1)
                         {
                             SubFillControl((JObject)jRows[0], null, null, arrPanel);
                         }
