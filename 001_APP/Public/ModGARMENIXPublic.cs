@@ -173,7 +173,7 @@ namespace IxroNix.Public
         public static async System.Threading.Tasks.Task SubRetrieveGSTGroupData(CustomizeXContentPage pg)
         {
             ModGARMENIXVariable.GSTGroup = (await ModLibPublic.FntRetrieveComboBoxSource(ModLibVariable.ServiceUrl,
-                                                                                                pxcPage: pg,
+                                                                                                pgInterface: pg,
                                                                                                 ct: pg.CancelToken,
                                                                                                 blnCache: false,
                                                                                                 varTableSource: "Adm_GSTGroupTbl",

@@ -98,10 +98,10 @@ namespace PeldaVia.Public
             return lstResult;
         }
 
-        public static async Task<ObservableCollection<JArray>> FntRetrieveComboBoxSource(string varServiceUrl, InterPage pxcPage, clsCustomizeCTS ct, bool blnCache,
+        public static async Task<ObservableCollection<JArray>> FntRetrieveComboBoxSource(string varServiceUrl, InterPage pgInterface, clsCustomizeCTS ct, bool blnCache,
             string varTableSource, string varFilter = "", string varDisplayMember = "", string varValueMember = "", string varOrderBy = "", string varParameter = "")
         {
-            SubShowProgress(pxcPage, true, 0);
+            SubShowProgress(pgInterface, true, 0);
             try
             {
                 var jBody = new JObject { { "varFilter", varFilter }, { "varDisplayMember", varDisplayMember }, { "varValueMember", varValueMember }, { "varOrderBy", varOrderBy }, { "varParameter", varParameter } };
@@ -109,7 +109,7 @@ namespace PeldaVia.Public
             }
             finally
             {
-                SubShowProgress(pxcPage, false, 100);
+                SubShowProgress(pgInterface, false, 100);
             }
         }
 
