@@ -235,7 +235,7 @@ namespace PeldaVia.Public
         #endregion
 
         #region Offline Data
-        /// <summary>Caches rows in OfflineData under varOfflineNm = class.function, replacing the rows with the same key (slot 20, else the row's first int...ID column).</summary>
+        /// <summary>Caches rows in OfflineData under varOfflineNm = class.function, replacing the rows with the same key (varFieldValueNumType, else the row's first int...ID column).</summary>
         private static void SubSaveOfflineRows(string varOfflineNm, string varKeyColumn, JArray jRows)
         {
             var lstRow = jRows.OfType<JObject>().ToList();
@@ -261,7 +261,7 @@ namespace PeldaVia.Public
 
         /// <summary>
         /// Cached rows of class.function that pass the posted controls' offline conditions (IsSQLiteField, OffLineDatabaseFieldName:
-        /// conditions on one field are alternatives, fields must all match; a value matches a field containing it), paged by slots 15/16.
+        /// conditions on one field are alternatives, fields must all match; a value matches a field containing it), paged by varIntPageNum/varIntRefresh.
         /// </summary>
         private static JArray FntOfflineRows(string varOfflineNm, View[] arrPanel, JObject jBody)
         {
