@@ -27,7 +27,7 @@ namespace PeldaVia.Public
         private const string OfflineTable = "OfflineData";
 
         public static async Task<ObservableCollection<JArray>> FntGeneralRetrieveData(InterPage pgInterface, clsCustomizeCTS ctsToken, string varServiceUrl,
-            ModLibVariable.EnmRetrieveDataBehaviour varLayoutOrientation, ObservableCollection<string> varLoginID, ObservableCollection<string> varTableName,
+            ModLibVariable.EnmRetrieveDataBehaviour enmRetrieveDataBehaviour, ObservableCollection<string> varLoginID, ObservableCollection<string> varTableName,
             ObservableCollection<string> varTableAlias, ObservableCollection<string> varFieldValue, ObservableCollection<string> varSubMethodNm,
             ObservableCollection<string> varClassNm, ObservableCollection<string> varCharUserID, ObservableCollection<string> varCharPassword,
             ObservableCollection<int> varIntRole, ObservableCollection<string> varIntDepartment, ObservableCollection<int> varIntPageNum,
@@ -56,7 +56,7 @@ namespace PeldaVia.Public
                     };
                     var varOfflineNm = FntAt(varClassNm, i) + "." + FntAt(varSubMethodNm, i);
                     JArray jRows;
-                    if (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.OfflineOnly)
+                    if (enmRetrieveDataBehaviour == ModLibVariable.EnmRetrieveDataBehaviour.OfflineOnly)
                     {
                         jRows = FntOfflineRows(varOfflineNm, arrPanel, jBody);
                     }
@@ -66,20 +66,20 @@ namespace PeldaVia.Public
                         {
                             jRows = await FntPost(varServiceUrl, "api/" + FntAt(varClassNm, i) + "/" + FntAt(varSubMethodNm, i), jBody, ctsToken);
                         }
-                        catch (HttpRequestException) when (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.OnlineFirst)
+                        catch (HttpRequestException) when (enmRetrieveDataBehaviour == ModLibVariable.EnmRetrieveDataBehaviour.OnlineFirst)
                         {
                             jRows = FntOfflineRows(varOfflineNm, arrPanel, jBody);
                         }
-                        catch (Exception ex) when (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.Normal && pgInterface != null && !(ex is HttpRequestException) && ctsToken?.IsCancellationRequested != true)
+                        catch (Exception ex) when (enmRetrieveDataBehaviour == ModLibVariable.EnmRetrieveDataBehaviour.Normal && pgInterface != null && !(ex is HttpRequestException) && ctsToken?.IsCancellationRequested != true)
                         {
                             pgInterface.MessageControl.SubSetMessage("Warning", ex.Message, ModLibVariable.EnmMessageType.Warning);
                             jRows = new JArray();
                         }
-                        if (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.OnlineFirst || !string.IsNullOrEmpty(FntAt(varFieldValueNumType, i)))
+                        if (enmRetrieveDataBehaviour == ModLibVariable.EnmRetrieveDataBehaviour.OnlineFirst || !string.IsNullOrEmpty(FntAt(varFieldValueNumType, i)))
                         {
                             SubSaveOfflineRows(varOfflineNm, FntAt(varFieldValueNumType, i), jRows);
                         }
-                        if (varLayoutOrientation == ModLibVariable.EnmRetrieveDataBehaviour.Single && jRows.Count == 1)
+                        if (enmRetrieveDataBehaviour == ModLibVariable.EnmRetrieveDataBehaviour.Single && jRows.Count == 1)
                         {
                             SubFillControl((JObject)jRows[0], null, null, arrPanel);
                         }
@@ -98,10 +98,10 @@ namespace PeldaVia.Public
             return lstResult;
         }
 
-        public static async Task<ObservableCollection<JArray>> FntRetrieveComboBoxSource(string varServiceUrl, InterPage pxcPage, clsCustomizeCTS ct, bool blnCache,
+        public static async Task<ObservableCollection<JArray>> FntRetrieveComboBoxSource(string varServiceUrl, InterPage pgInterface, clsCustomizeCTS ct, bool blnCache,
             string varTableSource, string varFilter = "", string varDisplayMember = "", string varValueMember = "", string varOrderBy = "", string varParameter = "")
         {
-            SubShowProgress(pxcPage, true, 0);
+            SubShowProgress(pgInterface, true, 0);
             try
             {
                 var jBody = new JObject { { "varFilter", varFilter }, { "varDisplayMember", varDisplayMember }, { "varValueMember", varValueMember }, { "varOrderBy", varOrderBy }, { "varParameter", varParameter } };
@@ -109,7 +109,7 @@ namespace PeldaVia.Public
             }
             finally
             {
-                SubShowProgress(pxcPage, false, 100);
+                SubShowProgress(pgInterface, false, 100);
             }
         }
 
@@ -235,7 +235,7 @@ namespace PeldaVia.Public
         #endregion
 
         #region Offline Data
-        /// <summary>Caches rows in OfflineData under varOfflineNm = class.function, replacing the rows with the same key (slot 20, else the row's first int...ID column).</summary>
+        /// <summary>Caches rows in OfflineData under varOfflineNm = class.function, replacing the rows with the same key (varFieldValueNumType, else the row's first int...ID column).</summary>
         private static void SubSaveOfflineRows(string varOfflineNm, string varKeyColumn, JArray jRows)
         {
             var lstRow = jRows.OfType<JObject>().ToList();
@@ -261,7 +261,7 @@ namespace PeldaVia.Public
 
         /// <summary>
         /// Cached rows of class.function that pass the posted controls' offline conditions (IsSQLiteField, OffLineDatabaseFieldName:
-        /// conditions on one field are alternatives, fields must all match; a value matches a field containing it), paged by slots 15/16.
+        /// conditions on one field are alternatives, fields must all match; a value matches a field containing it), paged by varIntPageNum/varIntRefresh.
         /// </summary>
         private static JArray FntOfflineRows(string varOfflineNm, View[] arrPanel, JObject jBody)
         {
