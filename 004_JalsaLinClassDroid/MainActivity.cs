@@ -139,7 +139,7 @@ namespace JalsaLin.Class.Droid
         protected override void OnResume()
         {
             base.OnResume();
-            LocalBroadcastManager.GetInstance(this).RegisterReceiver(mRegistrationBroadcastReceiver, new IntentFilter("registrationComplete"));
+            LocalBroadcastManager.GetInstance(this).RegisterReceiver(mRegistrationBroadcastReceiver, new IntentFilter(QuickstartPreferences.REGISTRATION_COMPLETE));
         }
 
         protected override void OnPause()
@@ -232,8 +232,8 @@ namespace JalsaLin.Class.Droid
             mRegistrationBroadcastReceiver.Receive += (object sender, BroadcastEventArgs e) =>
             {
                 //? 檢查是否已註冊成功
-                var sentToken = PreferenceManager.GetDefaultSharedPreferences((Context)sender);
-                sentToken.GetBoolean("sentTokenToServer", false);
+                var sharedPreferences = PreferenceManager.GetDefaultSharedPreferences((Context)sender);
+                sharedPreferences.GetBoolean(QuickstartPreferences.SENT_TOKEN_TO_SERVER, false);
             };
 
             if (CheckPlayServices())
