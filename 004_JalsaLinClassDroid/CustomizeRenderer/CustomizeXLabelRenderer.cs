@@ -32,9 +32,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
 
             TorroTec.CustomControl.CustomizeXLabel view = (TorroTec.CustomControl.CustomizeXLabel)Element;
 
-            TextView ctrl = Control;
-
-            SubAddStlye(view, ctrl);
+            SubAddStyle(view, Control);
 
             //Font Awesome対応
             ModProjectDroidPublic.AwesomeUtil.CheckAndSetTypeFace(view, Control);
@@ -55,7 +53,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
         }
 
         //Add Style
-        private void SubAddStlye(TorroTec.CustomControl.CustomizeXLabel view, TextView control)
+        private void SubAddStyle(TorroTec.CustomControl.CustomizeXLabel view, TextView control)
         {
 
             if (view.FontSize > 0) { control.TextSize = (float)view.FontSize; }
