@@ -98,7 +98,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
 
                     if (bmp == null)
                     {
-                        ((TextView)targetButton).SetCompoundDrawables(null, null, null, null);
+                        targetButton.SetCompoundDrawables(null, null, null, null);
                     }
                     else
                     {

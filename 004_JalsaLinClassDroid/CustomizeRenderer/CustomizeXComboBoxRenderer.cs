@@ -149,7 +149,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
             if (!initialized && picker.SelectedView != null)
             {
 
-                (picker.SelectedView as TextView).TextSize = (float)Element.TextSize;
+                (picker.SelectedView as TextView).TextSize = Element.TextSize;
 
                 initialized = true;
 

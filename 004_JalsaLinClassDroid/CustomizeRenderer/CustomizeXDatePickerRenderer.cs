@@ -118,7 +118,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
         void SubUpdateDate(object sender, DatePickerDialog.DateSetEventArgs e)
         {
             Element.Date = new System.DateTime(e.Date.Year, e.Date.Month, e.Date.Day);
-            ((TextView)Control).Text = Element.Date.ToString(Element.Format);
+            Control.Text = Element.Date.ToString(Element.Format);
         }
 
     }
