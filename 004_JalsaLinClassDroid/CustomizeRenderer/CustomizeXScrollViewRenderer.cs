@@ -38,25 +38,25 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
         protected override bool OverScrollBy(int deltaX, int deltaY, int scrollX, int scrollY, int scrollRangeX, int scrollRangeY, int maxOverScrollX, int maxOverScrollY, bool isTouchEvent)
         {
             var blnReturn = base.OverScrollBy(deltaX, deltaY, scrollX, scrollY, scrollRangeX, scrollRangeY, maxOverScrollX, maxOverScrollY, isTouchEvent);
-            var _objCustomizeXScrollView = (CustomizeXScrollView)Element;
+            var objCustomizeXScrollView = (CustomizeXScrollView)Element;
             if (blnReturn)
             {
                 if (deltaY <= 0)
                 {
                     intOverScrollTime += 1;
-                    _objCustomizeXScrollView.OnOverScroll(intOverScrollTime, ModLibVariable.EnmOverScrollDirection.Top);
+                    objCustomizeXScrollView.OnOverScroll(intOverScrollTime, ModLibVariable.EnmOverScrollDirection.Top);
                     return blnReturn;
                 }
                 else
                 {
                     intOverScrollTime += 1;
-                    _objCustomizeXScrollView.OnOverScroll(intOverScrollTime, ModLibVariable.EnmOverScrollDirection.Bottom);
+                    objCustomizeXScrollView.OnOverScroll(intOverScrollTime, ModLibVariable.EnmOverScrollDirection.Bottom);
                     return blnReturn;
                 }
             }
             else
             {
-                _objCustomizeXScrollView.OnOverScroll(0, ModLibVariable.EnmOverScrollDirection.None);
+                objCustomizeXScrollView.OnOverScroll(0, ModLibVariable.EnmOverScrollDirection.None);
                 intOverScrollTime = 0;
                 return blnReturn;
             }
