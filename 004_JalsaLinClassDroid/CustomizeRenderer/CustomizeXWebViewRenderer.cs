@@ -7,13 +7,13 @@ using Android.Widget;
 using TorroTec.CustomControl;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
-using CustomWebView = Xamarin.Forms.WebView;
+using FormsWebView = Xamarin.Forms.WebView;
 
 namespace JalsaLin.Class.Droid.CustomizeRenderer
 {
     public class CustomizeXWebViewRenderer : WebViewRenderer
     {
-        protected override void OnElementChanged(ElementChangedEventArgs<CustomWebView> e)
+        protected override void OnElementChanged(ElementChangedEventArgs<FormsWebView> e)
         {
             base.OnElementChanged(e);
             if (Control != null)
