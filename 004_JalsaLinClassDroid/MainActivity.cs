@@ -98,7 +98,7 @@ namespace JalsaLin.Class.Droid
             LoadApplication(AppMain);
 
             ModAndroidVariable.TypefaceAweSome = Typeface.CreateFromAsset(Forms.Context.ApplicationContext.Assets, FontAwesome.Filename);
-            ModAndroidVariable.TypeGlyphicons = Typeface.CreateFromAsset(Forms.Context.ApplicationContext.Assets, Glyphicons.Filename);
+            ModAndroidVariable.TypefaceGlyphicons = Typeface.CreateFromAsset(Forms.Context.ApplicationContext.Assets, Glyphicons.Filename);
             ZXing.Net.Mobile.Forms.Android.Platform.Init();
 
             ModAndroidPublic.SubCheckVersion();

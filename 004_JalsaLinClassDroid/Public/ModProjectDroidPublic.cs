@@ -299,7 +299,7 @@ namespace JalsaLin.Class.Droid.Public
                 }
                 else if (varFontFamily == TorroTec.Public.Glyphicons.FontFamily)
                 {
-                    control.Typeface = ModProjectDroidVariable.TypeGlyphicons;
+                    control.Typeface = ModProjectDroidVariable.TypefaceGlyphicons;
                 }
             }
         }

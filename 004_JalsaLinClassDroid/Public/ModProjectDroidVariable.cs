@@ -9,7 +9,7 @@ namespace JalsaLin.Class.Droid.Public
     public static class ModProjectDroidVariable
     {
         public static Typeface TypefaceAweSome;
-        public static Typeface TypeGlyphicons;
+        public static Typeface TypefaceGlyphicons;
         public static WifiManager.WifiLock wifiLock;
         public static PowerManager.WakeLock wakeLock;
         public static ModLibVariable.EnmScreenOrientation EnmScreenOrientationNow;
