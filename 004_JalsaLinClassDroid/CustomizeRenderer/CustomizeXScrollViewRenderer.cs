@@ -90,7 +90,7 @@ namespace JalsaLin.Class.Droid.CustomizeRenderer
                     //case CustomizeXScrollView Child is webview
                     ((InterContainerControl)((CustomizeXScrollView)Element).Content).FntFindControl<CustomizeXWebView>().ToList().ForEach(x =>
                     {
-                        if (ModProjectDroidPublic.FntIsTouchInView(Platform.GetRenderer((CustomizeXWebView)x), ev, false))
+                        if (ModProjectDroidPublic.FntIsTouchInView(Platform.GetRenderer(x), ev, false))
                         {
                             blnReturnFalse = true;
                         }
