@@ -83,19 +83,19 @@ namespace IxroNix.Supplier
 
         protected override CustomizeXPanel FntGenerateViewCell()
         {
-            CustomizeXLabel lblRef = new CustomizeXLabel() { LineBreakMode = LineBreakMode.TailTruncation, DatabaseFieldName = "varSuppNm", Theme = EnmThemeOption.BoldLabel };
+            CustomizeXLabel lblSuppNm = new CustomizeXLabel() { LineBreakMode = LineBreakMode.TailTruncation, DatabaseFieldName = "varSuppNm", Theme = EnmThemeOption.BoldLabel };
             CustomizeXLabel lblType = new CustomizeXLabel() { LineBreakMode = LineBreakMode.TailTruncation, DatabaseFieldName = "charSuppType", BindFormat = "{0}:", Theme = EnmThemeOption.SmallLabel };
-            CustomizeXLabel lblDate = new CustomizeXLabel() { LineBreakMode = LineBreakMode.TailTruncation, DatabaseFieldName = "charRef",Theme = EnmThemeOption.SmallLabel };
-            CustomizeXLabel lblIssuedByName = new CustomizeXLabel() { DatabaseFieldName = "varPayTerm", HorizontalOptions = LayoutOptions.End, Theme = EnmThemeOption.SmallLabel };
-            CustomizeXLabel lbCurrCode = new CustomizeXLabel() { DatabaseFieldName = "charCurrCode", HorizontalOptions = LayoutOptions.End, Theme = EnmThemeOption.SmallLabel };
+            CustomizeXLabel lblRef = new CustomizeXLabel() { LineBreakMode = LineBreakMode.TailTruncation, DatabaseFieldName = "charRef",Theme = EnmThemeOption.SmallLabel };
+            CustomizeXLabel lblPayTerm = new CustomizeXLabel() { DatabaseFieldName = "varPayTerm", HorizontalOptions = LayoutOptions.End, Theme = EnmThemeOption.SmallLabel };
+            CustomizeXLabel lblCurrCode = new CustomizeXLabel() { DatabaseFieldName = "charCurrCode", HorizontalOptions = LayoutOptions.End, Theme = EnmThemeOption.SmallLabel };
             CustomizeXPanel pnlHeader = new CustomizeXPanel()
             {
 
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Center,
                 Spacing=0,
-                Children = { lblRef,
-                             new CustomizeXPanel(){ Orientation = StackOrientation.Horizontal , Children = { lblType,lblDate } } }
+                Children = { lblSuppNm,
+                             new CustomizeXPanel(){ Orientation = StackOrientation.Horizontal , Children = { lblType,lblRef } } }
             };
 
             CustomizeXPanel pnlHeader2 = new CustomizeXPanel()
@@ -104,8 +104,8 @@ namespace IxroNix.Supplier
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
                 Spacing = 0,
-                Children = { lblIssuedByName ,
-                             lbCurrCode }
+                Children = { lblPayTerm ,
+                             lblCurrCode }
             };
 
             CustomizeXPanel pnlViewCell = base.FntGenerateViewCell();
