@@ -92,7 +92,7 @@ namespace IxroNix.Supplier
                 string FieldName = myProp.Name;
                 JToken FieldValue = myProp.Value;
 
-                CustomizeXLabel lblText = new CustomizeXLabel
+                CustomizeXLabel lblFieldName = new CustomizeXLabel
                 {
                     FontAttributes = FontAttributes.Bold,
                     VerticalOptions = LayoutOptions.Center,
@@ -102,34 +102,34 @@ namespace IxroNix.Supplier
                     FillControlValue = FieldName
                 };
 
-                CustomizeXLabel spliter = new CustomizeXLabel { VerticalOptions = LayoutOptions.Center, Theme = ModLibVariable.EnmThemeOption.ControlBackground, Text = ":" };
+                CustomizeXLabel lblColon = new CustomizeXLabel { VerticalOptions = LayoutOptions.Center, Theme = ModLibVariable.EnmThemeOption.ControlBackground, Text = ":" };
 
-                CustomizeXLabel lbltext = new CustomizeXLabel { VerticalOptions = LayoutOptions.Center, Theme = ModLibVariable.EnmThemeOption.Label, BindFormat = "{0:N2}", FillControlValue = FieldValue };
+                CustomizeXLabel lblValue = new CustomizeXLabel { VerticalOptions = LayoutOptions.Center, Theme = ModLibVariable.EnmThemeOption.Label, BindFormat = "{0:N2}", FillControlValue = FieldValue };
 
                 CustomizeXPanel pnlLeftLayout = new CustomizeXPanel
                 {
                     Orientation = StackOrientation.Horizontal,
-                    Children = { lblText, spliter }
+                    Children = { lblFieldName, lblColon }
                 };
 
-                CustomizeXPanel TemplateObj = new CustomizeXPanel
+                CustomizeXPanel pnlRow = new CustomizeXPanel
                 {
-                    Children = { pnlLeftLayout, lbltext }
+                    Children = { pnlLeftLayout, lblValue }
                 };
 
                 if (ModLibPublic.FntDeviceWidth() > 320)
-                    TemplateObj.Orientation = StackOrientation.Horizontal;
+                    pnlRow.Orientation = StackOrientation.Horizontal;
 
 
                 if (!arrUnwantedfield.Contains(FieldName))
                 {
                     if (idx < Math.Ceiling((double)jData[0][0].Cast<JProperty>().Count(p => !arrUnwantedfield.Contains(p.Name)) / 2))
                     {
-                        LayoutLeft.Children.Add(TemplateObj);
+                        LayoutLeft.Children.Add(pnlRow);
                     }
                     else
                     {
-                        LayoutRight.Children.Add(TemplateObj);
+                        LayoutRight.Children.Add(pnlRow);
                     }
 
                     idx++;
@@ -232,7 +232,7 @@ namespace IxroNix.Supplier
                 Theme = ModLibVariable.EnmThemeOption.DataGridRowTitle
             };
 
-            CustomizeXLabel txtTrxMount = new CustomizeXLabel
+            CustomizeXLabel lblLedgerAmt = new CustomizeXLabel
             {
                 HorizontalOptions = LayoutOptions.End,
                 DatabaseFieldName = "decLedgerAmt",
@@ -240,7 +240,7 @@ namespace IxroNix.Supplier
                 Theme = ModLibVariable.EnmThemeOption.DataGridText
             };
 
-            CustomizeXLabel txtBalanceMount = new CustomizeXLabel
+            CustomizeXLabel lblBalanceAmt = new CustomizeXLabel
             {
                 HorizontalOptions = LayoutOptions.End,
                 DatabaseFieldName = "decBalanceAmt",
@@ -276,8 +276,8 @@ namespace IxroNix.Supplier
                 Spacing = 0,
                 Children =
                 {
-                    txtTrxMount,
-                    txtBalanceMount,
+                    lblLedgerAmt,
+                    lblBalanceAmt,
                     txtRefNo
                 }
             };
