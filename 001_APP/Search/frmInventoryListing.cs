@@ -20,7 +20,7 @@ namespace IxroNix.Search
         private CustomizeXGridView rptResult = null;
         private Layout<View>[] arrControlPass;
         private CustomizeXIconText iconShoppingCart;
-        private List<clsGeneralDBModel> varSettingData;
+        private List<clsGeneralDBModel> lstSettingData;
         private JObject jGARMENIXSetting = null;
 
         private string varUnitPriceDefaultDatabaseFieldName;
@@ -32,12 +32,12 @@ namespace IxroNix.Search
         public frmInventoryListing(params Layout<View>[] arrControl)
         {
             blnIsAccessRightSalesHistory = ModLibPublic.FntCanAccessRight("charInvSearchViewSalesHistory");
-            blnIsAccessRightPurHistory = ModLibPublic.FntCanAccessRight("charInvSearchViewStockInHistory"); ;
+            blnIsAccessRightPurHistory = ModLibPublic.FntCanAccessRight("charInvSearchViewStockInHistory");
 
             try
             {
                 // setup menu button
-                List<CustomizeXButton> MenuButton = new List<CustomizeXButton>();
+                List<CustomizeXButton> lstMenuButton = new List<CustomizeXButton>();
 
                 CustomizeXButton btnMoreInfo = new CustomizeXButton()
                 {
@@ -88,21 +88,21 @@ namespace IxroNix.Search
                     ActionOnClicked = btnStockLC_Clicked
                 };
 
-                MenuButton.Add(btnMoreInfo);
+                lstMenuButton.Add(btnMoreInfo);
                 if (blnIsAccessRightSalesHistory)
                 {
-                    MenuButton.Add(btnSalesHistory);
+                    lstMenuButton.Add(btnSalesHistory);
                 }
                 if (blnIsAccessRightPurHistory)
                 {
-                    MenuButton.Add(btnPurHistory);
+                    lstMenuButton.Add(btnPurHistory);
                 }
-                MenuButton.Add(btnPOBasket);
+                lstMenuButton.Add(btnPOBasket);
                 if (ModLibPublic.FntCanAccessRight("charInvSearchViewLedgerCard"))
                 {
-                    MenuButton.Add(btnStockLC);
+                    lstMenuButton.Add(btnStockLC);
                 }
-                MenuButton.Add(btnItemPrice);
+                lstMenuButton.Add(btnItemPrice);
 
                 // setup default parameter
                 arrControlPass = arrControl;
@@ -137,12 +137,12 @@ namespace IxroNix.Search
                     PagePerCount = 100,
                     SelectedCheck = false,
                     HeaderIcon = new List<CustomizeXIconText>() { iconShoppingCart },
-                    MenuButton = MenuButton,
+                    MenuButton = lstMenuButton,
                     Theme = ModLibVariable.EnmThemeOption.DefaultXGridView
                 };
 
-                varSettingData = ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.Select, "Setting");
-                jGARMENIXSetting = (varSettingData.Count == 0) ? null : JObject.Parse(varSettingData[0].varJsonData);
+                lstSettingData = ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.Select, "Setting");
+                jGARMENIXSetting = (lstSettingData.Count == 0) ? null : JObject.Parse(lstSettingData[0].varJsonData);
 
                 varUnitPriceDefaultDatabaseFieldName = (jGARMENIXSetting == null || jGARMENIXSetting["varUnitPriceDefaultDatabaseFieldName"] == null) ? "decListPrice" : jGARMENIXSetting["varUnitPriceDefaultDatabaseFieldName"].ToString();
                 varUnitPriceDisplayDatabaseFieldName = (jGARMENIXSetting == null || jGARMENIXSetting["varUnitPriceDisplayDatabaseFieldName"] == null) ? "decListPrice" : jGARMENIXSetting["varUnitPriceDisplayDatabaseFieldName"].ToString();
@@ -251,26 +251,26 @@ namespace IxroNix.Search
 
                     InterContainerControl pnl = v as InterContainerControl;
                     CustomizeXLabel lblSelectedPrice = pnl.FntFindControlByID("lblSelectedPrice") as CustomizeXLabel;
-                    CustomizeXTextBox decOrderQty = pnl.FntFindMeteorControl("decOrderQty") as CustomizeXTextBox;
+                    CustomizeXTextBox txtOrderQty = pnl.FntFindMeteorControl("decOrderQty") as CustomizeXTextBox;
 
                     if (lblSelectedPrice != null)
                     {
                         lblSelectedPrice.FillControlValue = decSelectedPrice;
                     }
-                    if (decOrderQty != null)
+                    if (txtOrderQty != null)
                     {
-                        decOrderQty.FillControlValue = decQty;
+                        txtOrderQty.FillControlValue = decQty;
                     }
                 }
                 else
                 {
                     InterContainerControl pnl = v as InterContainerControl;
-                    CustomizeXTextBox txtOderQty = pnl.FntFindMeteorControl("decOrderQty") as CustomizeXTextBox;
+                    CustomizeXTextBox txtOrderQty = pnl.FntFindMeteorControl("decOrderQty") as CustomizeXTextBox;
                     CustomizeXLabel lblSelectedPrice = pnl.FntFindControlByID("lblSelectedPrice") as CustomizeXLabel;
 
-                    if (txtOderQty != null)
+                    if (txtOrderQty != null)
                     {
-                        txtOderQty.FillControlValue = 0;
+                        txtOrderQty.FillControlValue = 0;
                     }
                     if (lblSelectedPrice != null)
                     {
@@ -291,7 +291,7 @@ namespace IxroNix.Search
         }
 
         // do all the update to the cart database
-        private void FntUpdateCart(EventArgs e, View pnl, double decQty = -1, double decSelectedPrice = -1)
+        private void SubUpdateCart(EventArgs e, View pnl, double decQty = -1, double decSelectedPrice = -1)
         {
             try
             {
@@ -342,8 +342,8 @@ namespace IxroNix.Search
                 await Navigation.PushAsync(new frmInventoryPrice((int)jItemData["intInvID"], (string)jItemData["varDesc"], (string varLabel, double decSelectedPrice) =>
                 {
                     var pnl = ModLibPublic.ParentTemplateCell(sender as CustomizeXButton) as InterContainerControl;
-                    var variPanel = pnl.FntFindMeteorControl("decOrderQty") as CustomizeXNumericUpDown;
-                    double decQty = variPanel.NumericValue;
+                    var nudOrderQty = pnl.FntFindMeteorControl("decOrderQty") as CustomizeXNumericUpDown;
+                    double decQty = nudOrderQty.NumericValue;
 
                     var lblSelectedPrice = pnl.FntFindControlByID("lblSelectedPrice") as InterFillControl;
 
@@ -352,7 +352,7 @@ namespace IxroNix.Search
 
                     if (decQty > 0)
                     {
-                        FntUpdateCart(e, pnl.FntFindControlByID("pnlContainer"), decQty, decSelectedPrice);
+                        SubUpdateCart(e, pnl.FntFindControlByID("pnlContainer"), decQty, decSelectedPrice);
                     }
 
                     Navigation.PopAsync();
@@ -541,7 +541,7 @@ namespace IxroNix.Search
                 Children = { lblMinus, lblPlus }
             };
 
-            CustomizeXPanel pnlOrderQty = new CustomizeXPanel()
+            CustomizeXPanel pnlItemInfo = new CustomizeXPanel()
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Center,
@@ -583,7 +583,7 @@ namespace IxroNix.Search
                 BaseID = "pnlContainer",
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Theme = ModLibVariable.EnmThemeOption.DefaultXPanelVM,
-                Children = { pnlOrderQty, pnlPriceStock, new CustomizeXPanel() { WidthRequest = 5 }, pnlQuantity }
+                Children = { pnlItemInfo, pnlPriceStock, new CustomizeXPanel() { WidthRequest = 5 }, pnlQuantity }
             };
 
             #endregion
@@ -615,7 +615,7 @@ namespace IxroNix.Search
             {
                 try
                 {
-                    FntUpdateCart(e, pnlContainer, txtQty.NumericValue, double.Parse(lblSelectedPrice.FillControlValue.ToString()));
+                    SubUpdateCart(e, pnlContainer, txtQty.NumericValue, double.Parse(lblSelectedPrice.FillControlValue.ToString()));
                 }
                 catch (Exception ex)
                 {
