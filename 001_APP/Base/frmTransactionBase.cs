@@ -806,9 +806,9 @@ namespace IxroNix.Base
             try
             {
                 #region Create Control
-                var intInvID = new CustomizeXLabel { DatabaseFieldName = "intInvID", FillControlValue = 0 };
-                var intRunningNo = new CustomizeXLabel { DatabaseFieldName = "intRunningNo", FillControlValue = 0 };
-                var intWarehouseID = new CustomizeXLabel { DatabaseFieldName = "intWarehouseID" };
+                var lblInvID = new CustomizeXLabel { DatabaseFieldName = "intInvID", FillControlValue = 0 };
+                var lblRunningNo = new CustomizeXLabel { DatabaseFieldName = "intRunningNo", FillControlValue = 0 };
+                var lblWarehouseID = new CustomizeXLabel { DatabaseFieldName = "intWarehouseID" };
 
                 var txtGSTRate = new CustomizeXNumericUpDown
                 {
@@ -836,7 +836,7 @@ namespace IxroNix.Base
                     IsVisible = false
                 };
 
-                var txtItemCode = new CustomizeXLabel
+                var lblItemCodePrint = new CustomizeXLabel
                 {
                     LineBreakMode = LineBreakMode.TailTruncation,
                     DatabaseFieldName = "charItemCodePrint",
@@ -844,7 +844,7 @@ namespace IxroNix.Base
                     Theme = ModLibVariable.EnmThemeOption.White
                 };
 
-                var txtDesc = new CustomizeXLabel
+                var lblDesc = new CustomizeXLabel
                 {
                     HorizontalOptions = LayoutOptions.StartAndExpand,
                     VerticalOptions = LayoutOptions.Center,
@@ -937,11 +937,11 @@ namespace IxroNix.Base
                     IsVisible = false,
                     Children =
                     {
-                        intInvID,
-                        intWarehouseID,
+                        lblInvID,
+                        lblWarehouseID,
                         cmbGSTGroup,
                         cmbPriority,
-                        intRunningNo,
+                        lblRunningNo,
                         txtGSTRate
                     }
                 };
@@ -960,14 +960,14 @@ namespace IxroNix.Base
                     }
                 };
 
-                CustomizeXPanel pnlBarcode = new CustomizeXPanel
+                CustomizeXPanel pnlDesc = new CustomizeXPanel
                 {
                     Orientation = StackOrientation.Horizontal,
                     Spacing = 5,
                     BaseClass = "pnl-desc",
                     Children =
                     {
-                        txtDesc,
+                        lblDesc,
                         lblPriceStatus,
                         chkGST,
                     }
@@ -1012,8 +1012,8 @@ namespace IxroNix.Base
                     Children =
                     {
                         pnlHide,
-                        txtItemCode,
-                        pnlBarcode,
+                        lblItemCodePrint,
+                        pnlDesc,
                         pnlQty
                     }
                 };
