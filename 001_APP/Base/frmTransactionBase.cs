@@ -1270,7 +1270,7 @@ namespace IxroNix.Base
                 CustomizeXLabel lblTotalGSTForDisplay = (tpHeader.FntFindControlByID("lblTotalGSTForDisplay") as CustomizeXLabel);
                 CustomizeXLabel lblTotalAmtForDisplay = (tpHeader.FntFindControlByID("lblTotalAmtForDisplay") as CustomizeXLabel);
                 CustomizeXLabel lblGrandTotalAmt = (tpHeader.FntFindControlByID("lblGrandTotalAmt") as CustomizeXLabel);
-                decimal decSubTotalAmt = 0, decTotalAmt = 0;
+                decimal decTotalGSTAmt = 0, decTotalAmt = 0;
 
                 foreach (JObject RepeaterRow in rptItems.ItemSourceJSon)
                 {
@@ -1278,12 +1278,12 @@ namespace IxroNix.Base
                     decimal decQty = Math.Round(decimal.Parse(RepeaterRow["decOrderQty"].ToString()), 2);
                     decimal decGSTRate = decimal.Parse(RepeaterRow["decGSTRate"].ToString());
 
-                    decimal intGrandTotal = Math.Round(decUnitPrice * decGSTRate * decQty + 0.0000000001M, 6);
-                    decSubTotalAmt += intGrandTotal;
+                    decimal decItemGSTAmt = Math.Round(decUnitPrice * decGSTRate * decQty + 0.0000000001M, 6);
+                    decTotalGSTAmt += decItemGSTAmt;
                     decTotalAmt += Math.Round((decUnitPrice) * (decQty) + 0.0000000001M, 6);
                 }
 
-                var GSTAmt = Math.Round(decSubTotalAmt, varTrxType == "DO" ? 6 : (varTrxType == "SO" ? 4 : 2));
+                var GSTAmt = Math.Round(decTotalGSTAmt, varTrxType == "DO" ? 6 : (varTrxType == "SO" ? 4 : 2));
                 var TotalAmt = Math.Round(decTotalAmt, varTrxType == "DO" ? 6 : 2);
 
                 lblTotalGST.FillControlValue = GSTAmt;
@@ -1298,35 +1298,34 @@ namespace IxroNix.Base
             }
         }
 
-        public virtual decimal FntCalculateGST(decimal intPrice, decimal intGSTRate)
+        public virtual decimal FntCalculateGST(decimal decPrice, decimal decGSTRate)
         {
-            var intResult = (intPrice * intGSTRate);
-            return intResult;
+            return decPrice * decGSTRate;
         }
 
         /// <summary>
         /// Return Unit Price By Given GST Price And GST Rate;
         /// </summary>
-        /// <param name="intUnitPrice"></param>
-        /// <param name="intGSTRate"></param>
+        /// <param name="decUnitPrice"></param>
+        /// <param name="decGSTRate"></param>
         /// <param name="blnIncludedGST"></param>
         /// <returns></returns>
-        public virtual decimal FntCalculateUnitPrice(decimal intUnitPrice, decimal intGSTRate, bool blnIncludedGST)
+        public virtual decimal FntCalculateUnitPrice(decimal decUnitPrice, decimal decGSTRate, bool blnIncludedGST)
         {
             if (blnIncludedGST)
-                return intUnitPrice / (1 + intGSTRate);
+                return decUnitPrice / (1 + decGSTRate);
             else
-                return intUnitPrice;
+                return decUnitPrice;
         }
 
-        public virtual decimal FntCalculateTotal(decimal intQty, decimal intUnitPrice, decimal intGSTRate, bool blnIncludedGST)
+        public virtual decimal FntCalculateTotal(decimal decQty, decimal decUnitPrice, decimal decGSTRate, bool blnIncludedGST)
         {
-            decimal intResult = intQty * intUnitPrice;
+            decimal decResult = decQty * decUnitPrice;
 
             if (blnIncludedGST)
-                return intResult;
+                return decResult;
             else
-                return intResult + (intResult * intGSTRate);
+                return decResult + (decResult * decGSTRate);
         }
         #endregion
 
