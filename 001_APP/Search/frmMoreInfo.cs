@@ -15,7 +15,7 @@ namespace IxroNix.Search
         CustomizeXPanel pnlSearch;
         int intInvID;
         CustomizeXScrollView svPanel;
-        CustomizeXPanel varLayout, pnlSalesQuantity = new CustomizeXPanel() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Theme = ModLibVariable.EnmThemeOption.ControlYellow }, pnlPurchaseQuantity = new CustomizeXPanel() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Theme = ModLibVariable.EnmThemeOption.ControlYellow };
+        CustomizeXPanel pnlLayout, pnlSalesQuantity = new CustomizeXPanel() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Theme = ModLibVariable.EnmThemeOption.ControlYellow }, pnlPurchaseQuantity = new CustomizeXPanel() { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, Theme = ModLibVariable.EnmThemeOption.ControlYellow };
         CustomizeXPictureBoxSlide listPictureBox = new CustomizeXPictureBoxSlide() { intLoadWhenInit = 3, intLoadItemNo = 3, BackgroundColor = Color.White, ResizeMeasurement = ModLibVariable.EnmMeasurement.Height};
         CustomizeXLabel lblForintImageCount = new CustomizeXLabel() { HorizontalOptions = LayoutOptions.FillAndExpand, IsVisible = false, DatabaseFieldName = "intImageCount" };
 
@@ -28,35 +28,35 @@ namespace IxroNix.Search
             pnlSearch = new CustomizeXPanel() { JsonPostDataTableName = "SearchProperty" };
             pnlSearch.Children.Add(new CustomizeXNumericUpDown() { DatabaseFieldName = "intInvID", FillControlValue = intInvID });
 
-            varLayout = new CustomizeXPanel();
-            varLayout.Children.Add(new pnlSKU());
-            varLayout.Children.Add(lblForintImageCount);
-            varLayout.Children.Add(listPictureBox);
-            varLayout.Children.Add(new pnlStandardHeader("Full Description"));
-            varLayout.Children.Add(new pnlFullInfo("varLongDesc"));
-            varLayout.Children.Add(new pnlStandardHeader("Full Model"));
-            varLayout.Children.Add(new pnlFullInfo("varLongModel"));
-            varLayout.Children.Add(new pnlStandardHeader("General"));
-            varLayout.Children.Add(new pnlGeneralInfo());
-            varLayout.Children.Add(new pnlStandardHeader("Supersede"));
-            varLayout.Children.Add(new pnlFullInfo("varOENo"));
-            varLayout.Children.Add(new pnlStandardHeader("Note"));
-            varLayout.Children.Add(new pnlFullInfo("varNote"));
-            varLayout.Children.Add(new pnlStandardHeader("Price / Cost"));
-            varLayout.Children.Add(new pnlPriceCostDetails());
-            varLayout.Children.Add(new pnlStandardHeader("Quantity"));
-            varLayout.Children.Add(new pnlQuantityDetails());
-            varLayout.Children.Add(new pnlStandardHeader("Sales Quantity"));
-            varLayout.Children.Add(pnlSalesQuantity);
-            varLayout.Children.Add(new pnlStandardHeader("Purchase Quantity"));
-            varLayout.Children.Add(pnlPurchaseQuantity);
+            pnlLayout = new CustomizeXPanel();
+            pnlLayout.Children.Add(new pnlSKU());
+            pnlLayout.Children.Add(lblForintImageCount);
+            pnlLayout.Children.Add(listPictureBox);
+            pnlLayout.Children.Add(new pnlStandardHeader("Full Description"));
+            pnlLayout.Children.Add(new pnlFullInfo("varLongDesc"));
+            pnlLayout.Children.Add(new pnlStandardHeader("Full Model"));
+            pnlLayout.Children.Add(new pnlFullInfo("varLongModel"));
+            pnlLayout.Children.Add(new pnlStandardHeader("General"));
+            pnlLayout.Children.Add(new pnlGeneralInfo());
+            pnlLayout.Children.Add(new pnlStandardHeader("Supersede"));
+            pnlLayout.Children.Add(new pnlFullInfo("varOENo"));
+            pnlLayout.Children.Add(new pnlStandardHeader("Note"));
+            pnlLayout.Children.Add(new pnlFullInfo("varNote"));
+            pnlLayout.Children.Add(new pnlStandardHeader("Price / Cost"));
+            pnlLayout.Children.Add(new pnlPriceCostDetails());
+            pnlLayout.Children.Add(new pnlStandardHeader("Quantity"));
+            pnlLayout.Children.Add(new pnlQuantityDetails());
+            pnlLayout.Children.Add(new pnlStandardHeader("Sales Quantity"));
+            pnlLayout.Children.Add(pnlSalesQuantity);
+            pnlLayout.Children.Add(new pnlStandardHeader("Purchase Quantity"));
+            pnlLayout.Children.Add(pnlPurchaseQuantity);
 
-            svPanel = new CustomizeXScrollView { Content = varLayout };
+            svPanel = new CustomizeXScrollView { Content = pnlLayout };
 
-            CustomizeXPanel Layout = new CustomizeXPanel();
-            Layout.Children.Add(svPanel);
+            CustomizeXPanel pnlMain = new CustomizeXPanel();
+            pnlMain.Children.Add(svPanel);
 
-            Content = Layout;
+            Content = pnlMain;
 
             SubRetrieveData(new Layout<View>[] { });
 
@@ -142,7 +142,7 @@ namespace IxroNix.Search
 
                 lblForintImageCount.TextChanged += LblForintImageCount_TextChanged;
 
-                ModLibPublic.SubFillControl(arrRetrievedJArray[0][0] as JObject, null, null, varLayout);
+                ModLibPublic.SubFillControl(arrRetrievedJArray[0][0] as JObject, null, null, pnlLayout);
 
                 CustomizeXPanel pnSales0to6 = new CustomizeXPanel() { HorizontalOptions = LayoutOptions.StartAndExpand };
                 CustomizeXPanel pnSales6to12 = new CustomizeXPanel() { HorizontalOptions = LayoutOptions.End };
