@@ -38,7 +38,7 @@ namespace IxroNix.Transaction
 
                 var PnlAccCode = (Content as InterContainerControl).FntFindControlByID("pnlAccCode") as CustomizeXPanel;
 
-                ObservableCollection<JArray> IntOutputValue = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken,
+                ObservableCollection<JArray> lstOutputValue = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken,
             ModLibVariable.ServiceUrl, 0, new ObservableCollection<string>() { $"CS,{ObjCustID},"},
             new ObservableCollection<string>() { "InsertUpdate" },
             new ObservableCollection<string>() { "varCRAccCodeDataBaseFieldNm,varDRAccCodeDataBaseFieldNm,intCRAccCode,intDRAccCode" }, new ObservableCollection<string>() { null },
@@ -51,7 +51,7 @@ namespace IxroNix.Transaction
 
                 JObject JIObjForFilling = new JObject();
 
-                foreach (var x in IntOutputValue[0])
+                foreach (var x in lstOutputValue[0])
                 {
 
                     JIObjForFilling.Add(x["varCRAccCodeDataBaseFieldNm"].ToString(), x["intCRAccCode"].ToString());

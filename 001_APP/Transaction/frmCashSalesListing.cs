@@ -32,7 +32,7 @@ namespace IxroNix.Transaction
 
                 if(await DisplayAlert("Cash sales","Confirm to print "+ objTrx["varTrxNo"].ToString() + "?","Yes","No"))
                 {
-                    var FntOutputInt = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken,
+                    var lstDetailsData = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken,
                      ModLibVariable.ServiceUrl, 0, new System.Collections.ObjectModel.ObservableCollection<string>() { objTrx["intCSNo"].ToString() },
                      new System.Collections.ObjectModel.ObservableCollection<string>() { "InsertUpdate" },
                      new System.Collections.ObjectModel.ObservableCollection<string>() { "decOrderQty,charItemCodePrint,varDesc,decUnitPrice,varGSTCode,decAmt" }, new System.Collections.ObjectModel.ObservableCollection<string>() { null },
@@ -56,7 +56,7 @@ namespace IxroNix.Transaction
                         decAfterCalcAmt = (decimal)objTrx["decAfterCalcAmt"],
                     };
 
-                    PrintTrx(trxData, FntOutputInt[0], "*CASH SALES*");
+                    PrintTrx(trxData, lstDetailsData[0], "*CASH SALES*");
                 }
             }
             else

@@ -36,7 +36,7 @@ namespace IxroNix.Transaction
                 JObject objData = rptListing.ItemSourceJSon[rptListing.SelectedLayoutIndex[0]] as JObject;
                 if (await DisplayAlert("Delivery Order", "Confirm to print " + objData["varTrxNo"].ToString()+"?", "Yes", "No"))
                 {
-                    var strDetailsData =await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, ModLibVariable.ServiceUrl, ModLibVariable.EnmRetrieveDataBehaviour.Behaviour_PrimaryKey_IDOnly, new ObservableCollection<string>() { objData["intDONo"].ToString() }, new ObservableCollection<string>() { "InsertUpdate" }, new ObservableCollection<string>() { "decOrderQty,varDesc,charItemCodePrint,decUnitPrice,varGSTCode,decAmt" }, new ObservableCollection<string>() { null }, new ObservableCollection<string>() { "Details.SubSearchByIDSelect" }, new ObservableCollection<string>() { PropertyClassName }, new ObservableCollection<string>() { ModLibVariable.charUserID }, new ObservableCollection<string>() { ModLibVariable.charPassword }, new ObservableCollection<int>() { 0 }, new ObservableCollection<string>() { null }, new ObservableCollection<int>() { 0 },new ObservableCollection<int>() { 0 });
+                    var lstDetailsData =await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, ModLibVariable.ServiceUrl, ModLibVariable.EnmRetrieveDataBehaviour.Behaviour_PrimaryKey_IDOnly, new ObservableCollection<string>() { objData["intDONo"].ToString() }, new ObservableCollection<string>() { "InsertUpdate" }, new ObservableCollection<string>() { "decOrderQty,varDesc,charItemCodePrint,decUnitPrice,varGSTCode,decAmt" }, new ObservableCollection<string>() { null }, new ObservableCollection<string>() { "Details.SubSearchByIDSelect" }, new ObservableCollection<string>() { PropertyClassName }, new ObservableCollection<string>() { ModLibVariable.charUserID }, new ObservableCollection<string>() { ModLibVariable.charPassword }, new ObservableCollection<int>() { 0 }, new ObservableCollection<string>() { null }, new ObservableCollection<int>() { 0 },new ObservableCollection<int>() { 0 });
                     objTrx.varTrxNo = objData["varTrxNo"].ToString();
                     objTrx.charRef = objData["charRef"].ToString();
                     objTrx.varCustNm = objData["varCustNm"].ToString();
@@ -47,7 +47,7 @@ namespace IxroNix.Transaction
                     objTrx.decGSTAmt = (decimal)objData["decGSTAmt"];
                     objTrx.decAfterCalcAmt = (decimal)objData["decDOAfterCalcAmt"];
                     string strDOHD = ModLibPublic.FntRetrieveRefControlValue("charDOInvoiceType").ToUpper()== "DO"? "DELIVERY ORDER" : "*CASH SALES*";
-                    PrintTrx(objTrx, strDetailsData[0], strDOHD);
+                    PrintTrx(objTrx, lstDetailsData[0], strDOHD);
 
                 }
             }
@@ -88,7 +88,7 @@ namespace IxroNix.Transaction
                 DatabaseFieldName = "dtCustDODate",
                 BindFormat = "{0:dd MMM yyyy}",
             };
-            CustomizeXLabel lblDopAmt = new CustomizeXLabel()
+            CustomizeXLabel lblDOAmt = new CustomizeXLabel()
             {
                 HorizontalTextAlignment = TextAlignment.End,
                 HorizontalOptions = LayoutOptions.End,
@@ -111,7 +111,7 @@ namespace IxroNix.Transaction
             panelLeft.Children.Add(new CustomizeXPanel() { Orientation = StackOrientation.Horizontal, Children = { lblRef, lblTrxNo } });
 
             CustomizeXPanel panelRight = new CustomizeXPanel() {WidthRequest=150,Spacing=0, HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
-            panelRight.Children.Add(lblDopAmt);
+            panelRight.Children.Add(lblDOAmt);
             panelRight.Children.Add(lblGSTAmt);
 
             CustomizeXPanel xPanel = base.FntGenerateListingGridViewViewCell();

@@ -67,7 +67,7 @@ namespace IxroNix.Transaction
                 DatabaseFieldName = "dtSODate",
                 BindFormat = "{0:dd MMM yyyy}",
             };
-            CustomizeXLabel lblSInvAmt = new CustomizeXLabel()
+            CustomizeXLabel lblSOAmt = new CustomizeXLabel()
             {
                 HorizontalTextAlignment = TextAlignment.End,
                 HorizontalOptions = LayoutOptions.End,
@@ -96,7 +96,7 @@ namespace IxroNix.Transaction
             panelLeft.Children.Add(new CustomizeXPanel() { Orientation = StackOrientation.Horizontal, Children = { lblRef, lblTrxNo } });
 
             CustomizeXPanel panelRight = new CustomizeXPanel() {Spacing=0, WidthRequest=150,HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
-            panelRight.Children.Add(lblSInvAmt);
+            panelRight.Children.Add(lblSOAmt);
             panelRight.Children.Add(lblGSTAmt);
             panelRight.Children.Add(lblStatus);
 
