@@ -45,11 +45,11 @@ namespace IxroNix.Supplier
 
         public override async Task<ObservableCollection<JArray>> FntRetrieveData(object objData, string varClassName, string varFunctionInputArray = "0", string varFunctionNam = "SubSearchByIDSelect", string varReturnCol = null)
         {
-            ObservableCollection<JArray> joSalesInfo = await base.FntRetrieveData(objData, "GARMENIXClass.clsSuppMaster", Convert.ToString(objData), varFunctionNam, 
+            ObservableCollection<JArray> joSupplierInfo = await base.FntRetrieveData(objData, "GARMENIXClass.clsSuppMaster", Convert.ToString(objData), varFunctionNam, 
                 "varSuppNm,charShipAddr1,charShipAddr2,charShipAddr3,charShipPostCode,varShipCity,intShipStateID,intShipCountryID,varShipPhone,varShipFax,varRegNo,varTax,intPayTermID,varShipEmail,varSuppGrpNm");
-            (Title) = (string)joSalesInfo[0][0]["varSuppNm"];
+            Title = (string)joSupplierInfo[0][0]["varSuppNm"];
             ((CustomizeXLabel)pnlSupplierNameHeader.FntFindControlByID("lblTitle")).FillControlValue = "Contact Information";
-            return joSalesInfo;
+            return joSupplierInfo;
         }
 
         public override CustomizeXPanel FntGenerateSearchPanel(object objData)
