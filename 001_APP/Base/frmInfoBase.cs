@@ -97,11 +97,10 @@ namespace IxroNix.Base
             pnlTitle.Children.Add(new CustomizeXLabel { BaseID = "lblTitle", Text = varTitle, Theme = ModLibVariable.EnmThemeOption.LabelBold_Nine });
 
             //Layout
-            CustomizeXPanel pnlTitleContainer = pnlTitle;
-            pnlLayout.Children.Add(pnlTitleContainer);
+            pnlLayout.Children.Add(pnlTitle);
 
             //Return value
-            return pnlTitleContainer;
+            return pnlTitle;
         }
 
         public CustomizeXPanel FntGenerateDataControl(string[,] varCtrlData, Color clrTextColor, CustomizeXPanel pnlContainerPass = null, string varLabelFontFamily = "FontAwesome", int intLabelWidth = 90, int intLabelFontSize = 15)

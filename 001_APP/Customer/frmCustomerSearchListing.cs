@@ -93,27 +93,23 @@ namespace IxroNix.Customer
             CustomizeXLabel lblCurrCode = new CustomizeXLabel() { HorizontalOptions = LayoutOptions.End, DatabaseFieldName = "charCurrCode"
                                                                      , Theme = EnmThemeOption.Colour4 };
 
-            var pnlDataTemplate2 = new CustomizeXPanel() { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.Center, Spacing = 0};
-            pnlDataTemplate2.Children.Add(lblCustName);
+            var pnlLeft = new CustomizeXPanel() { HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.Center, Spacing = 0};
+            pnlLeft.Children.Add(lblCustName);
 
             CustomizeXPanel pnlCustType = new CustomizeXPanel() { Orientation = StackOrientation.Horizontal };
             pnlCustType.Children.Add(lblCustType);
             pnlCustType.Children.Add(lblRef);
-            pnlDataTemplate2.Children.Add(pnlCustType);
+            pnlLeft.Children.Add(pnlCustType);
 
-            var pnlDataTemplate1 = pnlDataTemplate2;
-
-            var pnlDataTemplate3 = new CustomizeXPanel() { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center
+            var pnlRight = new CustomizeXPanel() { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center
                                                          , WidthRequest = 100, Spacing = 0 };
-            pnlDataTemplate3.Children.Add(lblPayTerm);
-            pnlDataTemplate3.Children.Add(lblCurrCode);
-
-            var pnlDataTemplate4 = pnlDataTemplate3;
+            pnlRight.Children.Add(lblPayTerm);
+            pnlRight.Children.Add(lblCurrCode);
 
             var pnlReturn = base.FntGenerateViewCell();
 
-            pnlReturn.Children.Add(pnlDataTemplate1);
-            pnlReturn.Children.Add(pnlDataTemplate4);
+            pnlReturn.Children.Add(pnlLeft);
+            pnlReturn.Children.Add(pnlRight);
 
             return pnlReturn;
         }

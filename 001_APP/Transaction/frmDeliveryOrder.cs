@@ -30,9 +30,7 @@ namespace IxroNix.Transaction
         }
         protected override CustomizeXContentPage FntGenerateCustomerSearchPage()
         {
-            var Content = base.FntGenerateCustomerSearchPage();
-            var Pnl = Content.Content;
-            return Content;
+            return base.FntGenerateCustomerSearchPage();
         }
     }
 }

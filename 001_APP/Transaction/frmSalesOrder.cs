@@ -24,9 +24,7 @@ namespace IxroNix.Transaction
 
         protected override CustomizeXContentPage FntGenerateCustomerSearchPage()
         {
-            var page = base.FntGenerateCustomerSearchPage();
-
-            return page;
+            return base.FntGenerateCustomerSearchPage();
         }
     }
 }
