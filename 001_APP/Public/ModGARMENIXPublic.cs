@@ -127,8 +127,8 @@ namespace IxroNix.Public
         {
             string varUnitPriceDefaultDatabaseFieldName = "";
 
-            List<clsGeneralDBModel> clsSetting = ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.Select, "Setting");
-            JObject jSetting = clsSetting.Count == 0 ? null : JObject.Parse(clsSetting[0].varJsonData);
+            List<clsGeneralDBModel> lstSetting = ModLibVariable.SQLiteDatabase.SubProcessData(ModLibVariable.EnmQueryType.Select, "Setting");
+            JObject jSetting = lstSetting.Count == 0 ? null : JObject.Parse(lstSetting[0].varJsonData);
 
             bool blnIsAllTransactionIncludedGST = jSetting != null && jSetting["blnAllTrxIncludeGST"] != null ? jSetting["blnAllTrxIncludeGST"].ToString().ToLower() == "true" : false;
 
