@@ -76,11 +76,11 @@ namespace IxroNix.Report
             CustomizeXLabel lblCSAmt = new CustomizeXLabel() { Theme = ModLibVariable.EnmThemeOption.Label2Small, FillControlValue = "CS", DatabaseFieldName = "decCSAmt", BindFormat = "{0:N2}", HorizontalOptions = LayoutOptions.End };
             CustomizeXLabel lblCSRAmt = new CustomizeXLabel() { Theme = ModLibVariable.EnmThemeOption.Label2Small, FillControlValue = "CSR", DatabaseFieldName = "decCSReturnAmt", BindFormat = "{0:N2}", HorizontalOptions = LayoutOptions.End };
 
-            var pnlTmp1 = new CustomizeXPanel() { HorizontalOptions = LayoutOptions.FillAndExpand, Spacing = 3, Children = { lblDate, lblDO, lblDN, lblCN, lblCS, lblCSR } };
-            var pnlTmp2 = new CustomizeXPanel() { HorizontalOptions = LayoutOptions.End, Spacing = 3, Children = { lblTotalAmt, lblDOAmt, lblDNAmt, lblCNAmt, lblCSAmt, lblCSRAmt } };
+            var pnlLeftLabel = new CustomizeXPanel() { HorizontalOptions = LayoutOptions.FillAndExpand, Spacing = 3, Children = { lblDate, lblDO, lblDN, lblCN, lblCS, lblCSR } };
+            var pnlRightLabel = new CustomizeXPanel() { HorizontalOptions = LayoutOptions.End, Spacing = 3, Children = { lblTotalAmt, lblDOAmt, lblDNAmt, lblCNAmt, lblCSAmt, lblCSRAmt } };
 
-            pnlViewMain.Children.Add(pnlTmp1);
-            pnlViewMain.Children.Add(pnlTmp2);
+            pnlViewMain.Children.Add(pnlLeftLabel);
+            pnlViewMain.Children.Add(pnlRightLabel);
 
             return pnlViewMain;
         }

@@ -35,7 +35,7 @@ namespace IxroNix.Search
 
         protected virtual CustomizeXPanel FntGenerateMainPanel()
         {
-            CustomizeXLabel lblItemCode1 = new CustomizeXLabel()
+            CustomizeXLabel lblItemCode = new CustomizeXLabel()
             {
                 Text = "Item Code",
                 DatabaseFieldName = "charItemCode",
@@ -85,7 +85,7 @@ namespace IxroNix.Search
                 Children =
                 {
                     lblKeyField,
-                    lblItemCode1,
+                    lblItemCode,
                     txtStatus,
                     nudOrderQty,
                     txtRemarks,

@@ -48,12 +48,12 @@ namespace IxroNix.Search
 
             pnlMain.Children.Add(new CustomizeXPanel() { Orientation = StackOrientation.Horizontal, Children = { lblType, lblTrxNo } });
 
-            var pnlTmp = new CustomizeXPanel() { WidthRequest = 100, HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center, Spacing = 0, Children = { lblOrderQty, lblBalanceQty } };
+            var pnlQuantity = new CustomizeXPanel() { WidthRequest = 100, HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center, Spacing = 0, Children = { lblOrderQty, lblBalanceQty } };
 
             var pnlViewMain = base.FntGenerateViewCell();
 
             pnlViewMain.Children.Add(pnlMain);
-            pnlViewMain.Children.Add(pnlTmp);
+            pnlViewMain.Children.Add(pnlQuantity);
 
             return pnlViewMain;
         }
