@@ -39,7 +39,7 @@ namespace IxroNix.Transaction
                 var PnlAccCode = (Content as InterContainerControl).FntFindControlByID("pnlAccCode") as CustomizeXPanel;
 
                 ObservableCollection<JArray> lstOutputValue = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken,
-            ModLibVariable.ServiceUrl, 0, new ObservableCollection<string>() { $"CS,{ObjCustID},"},
+            ModLibVariable.ServiceUrl, ModLibVariable.EnmRetrieveDataBehaviour.None, new ObservableCollection<string>() { $"CS,{ObjCustID},"},
             new ObservableCollection<string>() { "InsertUpdate" },
             new ObservableCollection<string>() { "varCRAccCodeDataBaseFieldNm,varDRAccCodeDataBaseFieldNm,intCRAccCode,intDRAccCode" }, new ObservableCollection<string>() { null },
             new ObservableCollection<string>() { "SubSearchDEForAllModuleSelect" },

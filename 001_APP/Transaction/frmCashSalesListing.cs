@@ -33,7 +33,7 @@ namespace IxroNix.Transaction
                 if(await DisplayAlert("Cash sales","Confirm to print "+ objTrx["varTrxNo"].ToString() + "?","Yes","No"))
                 {
                     var lstDetailsData = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken,
-                     ModLibVariable.ServiceUrl, 0, new System.Collections.ObjectModel.ObservableCollection<string>() { objTrx["intCSNo"].ToString() },
+                     ModLibVariable.ServiceUrl, ModLibVariable.EnmRetrieveDataBehaviour.None, new System.Collections.ObjectModel.ObservableCollection<string>() { objTrx["intCSNo"].ToString() },
                      new System.Collections.ObjectModel.ObservableCollection<string>() { "InsertUpdate" },
                      new System.Collections.ObjectModel.ObservableCollection<string>() { "decOrderQty,charItemCodePrint,varDesc,decUnitPrice,varGSTCode,decAmt" }, new System.Collections.ObjectModel.ObservableCollection<string>() { null },
                      new System.Collections.ObjectModel.ObservableCollection<string>() { "Details.SubSearchByIDSelect" },
