@@ -25,7 +25,7 @@ namespace IxroNix.Search
         {
             trContentList= new TableRoot();
             this.Title = "Pricing for " + varItemDesc;
-            this.Icon = (FileImageSource)"icon.png";
+            this.Icon = "icon.png";
             InvID = intInvID;
             this.actRowClickedCallBack = onRowClickedCallBack;
 
