@@ -230,7 +230,7 @@ namespace TorroTec.Public
         {
             try
             {
-                var pg = new PeldaVia.Class.clsCustomizeCTS();
+                var ctsToken = new PeldaVia.Class.clsCustomizeCTS();
                 var varServiceUrl = PeldaVia.Public.ModLibVariable.ServiceUrl;
                 var enmRetrDataBehaviour = PeldaVia.Public.ModLibVariable.EnmRetrieveDataBehaviour.RetrieveOnly;
                 var varLoginID = new ObservableCollection<string>() { "true", "true" };
@@ -252,7 +252,7 @@ namespace TorroTec.Public
                 var arrFieldValueNumType = new ObservableCollection<string>() { "intThemeID", "intThemeID" };
                 
                 var arrResponse = await
-                    ModLibPublic.FntGeneralRetrieveData(null, pg, varServiceUrl, enmRetrDataBehaviour, varLoginID, varTableName,
+                    ModLibPublic.FntGeneralRetrieveData(null, ctsToken, varServiceUrl, enmRetrDataBehaviour, varLoginID, varTableName,
                         varTableAlias, varFieldValue, varSubMethodNm, varClassNm, varCharUserID, varCharPassword,
                         varIntRole, varIntDepartment, varIntPageNum, varIntRefresh,
                         arrObjToValidate, varFieldValueNumType: arrFieldValueNumType);
@@ -364,14 +364,14 @@ namespace TorroTec.Public
             try
             {
                 var _ = (View)v;
-                var ctrlLayout = (Layout)null;
-                var ctrlStackLayout = (StackLayout)null;
-                var ctrlPanel = (CustomizeXPanel)null;
-                var ctrlFont = (InterFontControl)null;
-                var ctrlGrid = (CustomizeXGridView)null;
-                var ctrlButton = (CustomizeXButton)null;
-                var ctrlComboBox = (CustomizeXComboBox)null;
-                var ctrlTabControl = (CustomizeXTabControl)null;
+                Layout ctrlLayout = null;
+                StackLayout ctrlStackLayout = null;
+                CustomizeXPanel ctrlPanel = null;
+                InterFontControl ctrlFont = null;
+                CustomizeXGridView ctrlGrid = null;
+                CustomizeXButton ctrlButton = null;
+                CustomizeXComboBox ctrlComboBox = null;
+                CustomizeXTabControl ctrlTabControl = null;
 
                 // Set control references
                 if (v is Layout) { ctrlLayout = (Layout)v; }
@@ -904,8 +904,7 @@ namespace TorroTec.Public
             var config = AngleSharp.Configuration.Default.WithDefaultLoader();
             var context = BrowsingContext.New(config);
 
-            var doc = await context.OpenAsync(varURL);
-            return doc;
+            return await context.OpenAsync(varURL);
         }
 
         public static IHtmlCollection<IElement> FntSelectTagsOnWebPage(IDocument docToSelect, string varCssSelector)
