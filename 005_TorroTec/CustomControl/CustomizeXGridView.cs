@@ -37,7 +37,7 @@ namespace TorroTec.CustomControl
         private bool blnIsAddingLayout;
         private bool blnIsFillingData;
         private bool blnIsAddTemplate;
-        private bool blnIsProgramScrfolling;
+        private bool blnIsProgramScrolling;
         private bool blnIsAndroidChangeOrientation;
         private bool blnIsScrollBarSizeAllocating;
         private bool blnAddingViewCell;
@@ -187,8 +187,7 @@ namespace TorroTec.CustomControl
                 double dbl = svContainer.ScrollY;
                 int intStart = TotalHeightPerRows == 0 ? 0 :Convert.ToInt16(Math.Ceiling(dbl / TotalHeightPerRows) * MaxColumns);
                 intStart = intStart <= 0 ? 1 : intStart;
-                int intStart2 = ((int)Math.Ceiling(Convert.ToDecimal(intStart) / (decimal)MaxColumns)) * MaxColumns - MaxColumns + 1;
-                return intStart2;
+                return ((int)Math.Ceiling(Convert.ToDecimal(intStart) / (decimal)MaxColumns)) * MaxColumns - MaxColumns + 1;
             }
         }
 
@@ -606,7 +605,7 @@ namespace TorroTec.CustomControl
             {
                 if (blnSetNoSetup)
                 {
-                    blnIsProgramScrfolling = true;
+                    blnIsProgramScrolling = true;
                 }
                 for (int intTestScroll = 0; Math.Abs((svContainer.ScrollY) - (TotalHeightPerRows * (Math.Ceiling((double)intNumberofRow / (double)MaxColumns) - 1) + 1)) > 1 && intTestScroll <= 100; intTestScroll++)
                 {
@@ -614,18 +613,18 @@ namespace TorroTec.CustomControl
                     await Task.Delay(1);
                 }
                 
-                blnIsProgramScrfolling = false;
+                blnIsProgramScrolling = false;
             }
             catch (Exception)
             {
-                blnIsProgramScrfolling = false;
+                blnIsProgramScrolling = false;
                 throw;
             }
             finally
             {
                 if (blnSetNoSetup)
                 {
-                    blnIsProgramScrfolling = false;
+                    blnIsProgramScrolling = false;
                 }
             }
         }
@@ -892,7 +891,7 @@ namespace TorroTec.CustomControl
                 Layout layContent = (Layout)ItemTemplate.CreateContent();
                 if (lyRecycle.Count == 0 && dblTileHeight == 0)
                 {
-                    bool blnIsEach = IsVisible;
+                    bool blnWasVisible = IsVisible;
                     blnIsAddTemplate = true;
                     foreach (CustomizeXLabel item in ((CustomizeXPanel)layContent).FntFindControl<CustomizeXLabel>())
                     {
@@ -904,7 +903,7 @@ namespace TorroTec.CustomControl
                     IsVisible = true;
                     
                     Children.Add(layContent);
-                    IsVisible = blnIsEach;
+                    IsVisible = blnWasVisible;
                     dblTileHeight = layContent.Height;
                     Children.Remove(layContent);
                     layContent = (Layout)ItemTemplate.CreateContent();
@@ -1054,7 +1053,7 @@ namespace TorroTec.CustomControl
                     return;
                 }
 
-                if (blnIsProgramScrfolling)
+                if (blnIsProgramScrolling)
                 {
                     return;
                 }
@@ -1064,7 +1063,7 @@ namespace TorroTec.CustomControl
                     ModLibPublic.SubForceUnFocus();
                 }
 
-                double dbl = (double)svContainer.ScrollY;
+                double dbl = svContainer.ScrollY;
 
                 if (pgMain == null)
                 {
@@ -1093,7 +1092,7 @@ namespace TorroTec.CustomControl
                         intiOSNextShouldScrollTo = 0;
                     }
 
-                    if (!blnIsProgramScrfolling)
+                    if (!blnIsProgramScrolling)
                     {                        
                         SubSetupControlRange();
                     }
@@ -1169,7 +1168,7 @@ namespace TorroTec.CustomControl
                 int intResult = 1;
                 if (CurrentSetting.MaxColumns != 0)
                 {
-                    intResult = (int)CurrentSetting.MaxColumns;
+                    intResult = CurrentSetting.MaxColumns;
                 }
                 else if (CurrentSetting.WidthExpect != 0)
                 {
