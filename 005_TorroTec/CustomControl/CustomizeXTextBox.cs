@@ -127,10 +127,10 @@ namespace TorroTec.CustomControl
             set
             {
                 base.IsEnabled = value;
-                ((VisualElement)txtMain).IsEnabled = value;
+                txtMain.IsEnabled = value;
                 if(btnClear != null)
                 {
-                    ((VisualElement)btnClear).IsEnabled = value;
+                    btnClear.IsEnabled = value;
                 }
             }
         }
@@ -150,8 +150,8 @@ namespace TorroTec.CustomControl
 
         public Keyboard Keyboard
         {
-            get { return ((InputView)txtMain).Keyboard; }
-            set { ((InputView)txtMain).Keyboard = value; }
+            get { return txtMain.Keyboard; }
+            set { txtMain.Keyboard = value; }
         }
 
         public Xamarin.Forms.Color TextColor
@@ -186,14 +186,14 @@ namespace TorroTec.CustomControl
         #region Custom Event
         public new event EventHandler<FocusEventArgs> Focused
         {
-            add { ((VisualElement)txtMain).Focused += value; }
-            remove { ((VisualElement)txtMain).Focused -= value; }
+            add { txtMain.Focused += value; }
+            remove { txtMain.Focused -= value; }
         }
 
         public new event EventHandler<FocusEventArgs> Unfocused
         {
-            add { ((VisualElement)txtMain).Unfocused += value; }
-            remove { ((VisualElement)txtMain).Unfocused -= value; }
+            add { txtMain.Unfocused += value; }
+            remove { txtMain.Unfocused -= value; }
         }
 
 
@@ -434,7 +434,7 @@ namespace TorroTec.CustomControl
 
         public new void Unfocus()
         {
-            ((VisualElement)txtMain).Unfocus();
+            txtMain.Unfocus();
         }
         #endregion
     }
