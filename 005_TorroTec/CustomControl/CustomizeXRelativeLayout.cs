@@ -116,26 +116,26 @@ namespace TorroTec.CustomControl
 
         public Xamarin.Forms.View FntFindMeteorControl(string varDatabaseFieldName)
         {
-            Xamarin.Forms.View vw1 = null;
+            Xamarin.Forms.View vwFound = null;
             foreach (Xamarin.Forms.View vw in this.Children)
             {
                 if (vw is PeldaVia.Interface.InterFillControl || vw is PeldaVia.Interface.InterContainerControl)
                 {
                     if (vw is PeldaVia.Interface.InterFillControl && ((PeldaVia.Interface.InterFillControl)vw).DatabaseFieldName == varDatabaseFieldName)
                     {
-                        vw1 = vw;
+                        vwFound = vw;
                     }
                     else if (vw is PeldaVia.Interface.InterContainerControl)
                     {
-                        vw1 = ((PeldaVia.Interface.InterContainerControl)vw).FntFindMeteorControl(varDatabaseFieldName);
+                        vwFound = ((PeldaVia.Interface.InterContainerControl)vw).FntFindMeteorControl(varDatabaseFieldName);
                     }
                 }
-                if (vw1 != null)
+                if (vwFound != null)
                 {
-                    return vw1;
+                    return vwFound;
                 }
             }
-            return vw1;
+            return vwFound;
         }
 
         public Xamarin.Forms.View FntFindControlByID(string varBaseID)

@@ -65,13 +65,13 @@ namespace TorroTec.CustomControl
         [System.ComponentModel.DefaultValue(100)]
         public int SwipeUpDowntDistance { get { return intAndroidSwipeUpDownDistance; } set { intAndroidSwipeUpDownDistance = value; } }
 
-        private Action<object, EventArgs> svScrolled;
-        public Action<object, EventArgs> ActionOnScrolled { get { return svScrolled; } set { svScrolled = value; } }
+        private Action<object, EventArgs> acScrolled;
+        public Action<object, EventArgs> ActionOnScrolled { get { return acScrolled; } set { acScrolled = value; } }
         private async void CustomizeXScrollView_Scrolled(object sender, EventArgs e)
         {
-            if (svScrolled != null)
+            if (acScrolled != null)
             {
-                svScrolled(sender, e);
+                acScrolled(sender, e);
             }            
         }
 
@@ -177,13 +177,13 @@ namespace TorroTec.CustomControl
         }
         public View FntFindMeteorControl(string varDatabaseFieldName)
         {
-            View vw1 = null;
+            View vwFound = null;
             if (Content is PeldaVia.Interface.InterContainerControl)
             {
-                vw1 = ((PeldaVia.Interface.InterContainerControl)Content).FntFindMeteorControl(varDatabaseFieldName);
+                vwFound = ((PeldaVia.Interface.InterContainerControl)Content).FntFindMeteorControl(varDatabaseFieldName);
 
             }
-            return vw1;
+            return vwFound;
         }
 
         public Xamarin.Forms.View FntFindControlByID(string varBaseID)
