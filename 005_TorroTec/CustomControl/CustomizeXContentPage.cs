@@ -205,7 +205,7 @@ namespace TorroTec.CustomControl
         public CustomizeXContentPage()
         {
             Disappearing += CustomizeXContentPage_Disappearing;
-            ProgressChanged += CustomizeXLabel_ProgressChanged;
+            ProgressChanged += CustomizeXContentPage_ProgressChanged;
             LayoutChanged += CustomizeXContentPage_LayoutChanged;
             PropertyChanged += CustomizeXContentPage_PropertyChanged;
             Appearing += CustomizeXContentPage_Appearing;
@@ -252,7 +252,7 @@ namespace TorroTec.CustomControl
 
             }
         }
-        private void CustomizeXLabel_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
+        private void CustomizeXContentPage_ProgressChanged(object sender, System.ComponentModel.ProgressChangedEventArgs e)
         {
             try
             {
