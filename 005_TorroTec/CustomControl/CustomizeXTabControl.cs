@@ -67,8 +67,8 @@ namespace TorroTec.CustomControl
         }
         public ObservableCollection<Public.CustomizeXTabPagesCollection> TabPages
         {
-            get { return pnlTabBodyList; }
-            set { pnlTabBodyList = value; }
+            get { return lstTabPages; }
+            set { lstTabPages = value; }
         }
         public bool IsShowTabHeader
         {
@@ -113,7 +113,7 @@ namespace TorroTec.CustomControl
             BaseID = "pnlTabBody",
             Spacing = 1,
         };
-        private ObservableCollection<Public.CustomizeXTabPagesCollection> pnlTabBodyList = new ObservableCollection<Public.CustomizeXTabPagesCollection>();
+        private ObservableCollection<Public.CustomizeXTabPagesCollection> lstTabPages = new ObservableCollection<Public.CustomizeXTabPagesCollection>();
         private CustomizeXScrollView svTabHeader;
         INotifyCollectionChanged nccTabpages;
 
@@ -179,9 +179,9 @@ namespace TorroTec.CustomControl
                         pnlTabHeader.Children.Insert(TabPages.IndexOf(cls), (CustomizeXButton)cls.TabHeaderButton);
                         ((CustomizeXButton)cls.TabHeaderButton).Clicked += (object s, EventArgs eb) =>
                         {
-                            if (pnlTabBodyList.IndexOf(cls) - intTabIndex != 0)
+                            if (lstTabPages.IndexOf(cls) - intTabIndex != 0)
                             {
-                                SubSwitchTab(pnlTabBodyList.IndexOf(cls) - intTabIndex);
+                                SubSwitchTab(lstTabPages.IndexOf(cls) - intTabIndex);
                             }
                         };
                     }
@@ -256,11 +256,11 @@ namespace TorroTec.CustomControl
         public void SubChangeTabTo(View vChange)
         {
             int intChangeTo = 0;
-            foreach (Public.CustomizeXTabPagesCollection cls in pnlTabBodyList)
+            foreach (Public.CustomizeXTabPagesCollection cls in lstTabPages)
             {
                 if (cls.View == vChange)
                 {
-                    intChangeTo = pnlTabBodyList.IndexOf(cls);
+                    intChangeTo = lstTabPages.IndexOf(cls);
                 }
             }
             SubSwitchTab(intChangeTo - intTabIndex);
@@ -301,19 +301,19 @@ namespace TorroTec.CustomControl
             //Invoke Event
             if (EventTabPageChanged != null)
             {
-                EventTabPageChanged(this, new TabPageChangedEventArgs(intPrevTabIndex == -1 ? null : (InterTabPagesCollection)TabPages[intPrevTabIndex],
-                (InterTabPagesCollection)TabPages[intTabIndex]));
+                EventTabPageChanged(this, new TabPageChangedEventArgs(intPrevTabIndex == -1 ? null : TabPages[intPrevTabIndex],
+                TabPages[intTabIndex]));
             }
         }
 
         private void SubRemoveCurrentTab()
         {
-            if (intTabIndex < pnlTabBodyList.Count && intTabIndex >= 0)
+            if (intTabIndex < lstTabPages.Count && intTabIndex >= 0)
             {
-                ((pnlTabBodyList[intTabIndex].TabHeaderButton as CustomizeXButton)).TextColor = TabHeaderButtonTextColor;
-                (pnlTabBodyList[intTabIndex].TabHeaderButton as CustomizeXButton).BackgroundColor = TabHeaderButtonBackgroundColor;
-                (pnlTabBodyList[intTabIndex].TabHeaderButton as CustomizeXButton).Opacity = 0.5;
-                pnlTabBodyList[intTabIndex].View.IsVisible = false;
+                ((lstTabPages[intTabIndex].TabHeaderButton as CustomizeXButton)).TextColor = TabHeaderButtonTextColor;
+                (lstTabPages[intTabIndex].TabHeaderButton as CustomizeXButton).BackgroundColor = TabHeaderButtonBackgroundColor;
+                (lstTabPages[intTabIndex].TabHeaderButton as CustomizeXButton).Opacity = 0.5;
+                lstTabPages[intTabIndex].View.IsVisible = false;
             }
         }
 
@@ -321,40 +321,40 @@ namespace TorroTec.CustomControl
         {
             int intPrevTabIndex = intTabIndex;
             intTabIndex += intMoveStep;
-            if (intTabIndex > pnlTabBodyList.Count - 1)
+            if (intTabIndex > lstTabPages.Count - 1)
             {
                 intTabIndex = 0; //Back to First Tab
             }
             else if (intTabIndex < 0)
             {
-                intTabIndex = pnlTabBodyList.Count - 1; //Back to Last Tab
+                intTabIndex = lstTabPages.Count - 1; //Back to Last Tab
             }
             await Task.Run(() =>
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    ((pnlTabBodyList[intTabIndex].TabHeaderButton as CustomizeXButton)).TextColor = TabHeaderButtonSelectedTextColor;
-                    (pnlTabBodyList[intTabIndex].TabHeaderButton as CustomizeXButton).BackgroundColor = TabHeaderButtonSelectedBackgroundColor;
-                    (pnlTabBodyList[intTabIndex].TabHeaderButton as CustomizeXButton).Opacity = 1;
-                    pnlTabBodyList[intTabIndex].View.IsVisible = true;
+                    ((lstTabPages[intTabIndex].TabHeaderButton as CustomizeXButton)).TextColor = TabHeaderButtonSelectedTextColor;
+                    (lstTabPages[intTabIndex].TabHeaderButton as CustomizeXButton).BackgroundColor = TabHeaderButtonSelectedBackgroundColor;
+                    (lstTabPages[intTabIndex].TabHeaderButton as CustomizeXButton).Opacity = 1;
+                    lstTabPages[intTabIndex].View.IsVisible = true;
                 });
             });
 
             bool blnIsJustAdd = false;
-            if (pnlTabBody.Children.IndexOf(pnlTabBodyList[intTabIndex].View) == -1)
+            if (pnlTabBody.Children.IndexOf(lstTabPages[intTabIndex].View) == -1)
             {
-                pnlTabBody.Children.Add(pnlTabBodyList[intTabIndex].View);
+                pnlTabBody.Children.Add(lstTabPages[intTabIndex].View);
                 blnIsJustAdd = true;
             }
 
             if (svTabHeader.TabIndex != -1)
             {
-                await svTabHeader.ScrollToAsync((CustomizeXButton)pnlTabBodyList[intTabIndex].TabHeaderButton, ScrollToPosition.Center, false);
+                await svTabHeader.ScrollToAsync((CustomizeXButton)lstTabPages[intTabIndex].TabHeaderButton, ScrollToPosition.Center, false);
             }
 
             if (blnIsJustAdd && FocusContolWhenAppering)
             {
-                ModLibPublic.SubFocusFirstControl((InterContainerControl)pnlTabBodyList[intTabIndex].View);
+                ModLibPublic.SubFocusFirstControl((InterContainerControl)lstTabPages[intTabIndex].View);
             }
 
             SubInvokeTabPageChanged(intPrevTabIndex);
@@ -362,24 +362,24 @@ namespace TorroTec.CustomControl
         }
         public View FntFindControlByID(String varBaseID)
         {
-            View currentControlFocus = null;
+            View vwFound = null;
             foreach (Public.CustomizeXTabPagesCollection c in TabPages)
             {
-                View cFocus = c.View;
-                if (cFocus is InterBaseControl && (cFocus as InterBaseControl).BaseID == varBaseID)
+                View vwPage = c.View;
+                if (vwPage is InterBaseControl && (vwPage as InterBaseControl).BaseID == varBaseID)
                 {
-                    return cFocus;
+                    return vwPage;
                 }
-                else if (cFocus is InterContainerControl)
+                else if (vwPage is InterContainerControl)
                 {
-                    currentControlFocus = (cFocus as InterContainerControl).FntFindControlByID(varBaseID);
-                    if (currentControlFocus != null)
+                    vwFound = (vwPage as InterContainerControl).FntFindControlByID(varBaseID);
+                    if (vwFound != null)
                     {
-                        return currentControlFocus;
+                        return vwFound;
                     }
                 }
             }
-            return currentControlFocus;
+            return vwFound;
         }
     }
 }
