@@ -67,7 +67,7 @@ namespace TorroTec.CustomControl
                 blnIsFillingJSon = true;
                 JArrSource = value;
                 base.Items.Clear();
-                int aIntValue = 0;
+                int intDefaultIndex = 0;
                 for (int i = 0; i <= JArrSource.Count - 1; i++)
                 {
                     base.Items.Add((string)JArrSource[i][DisplayMember]);
@@ -75,13 +75,13 @@ namespace TorroTec.CustomControl
                     {
                         if ((Boolean)JArrSource[i]["blnIsDefault"])
                         {
-                            aIntValue = i;
+                            intDefaultIndex = i;
                         }
                     }
                 }
                 if (JArrSource.Count > 0)
                 {
-                    SelectedIndex = aIntValue;
+                    SelectedIndex = intDefaultIndex;
                 }
                 blnIsFillingJSon = false;
             }
