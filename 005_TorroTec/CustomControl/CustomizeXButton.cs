@@ -281,14 +281,14 @@ namespace TorroTec.CustomControl
 
         private void CustomizeXButton_Clicked(object sender, EventArgs e)
         {
-            var GetPage = ModGenPub.ParentPage(this);
-            if (GetPage != null)
+            var pgParent = ModGenPub.ParentPage(this);
+            if (pgParent != null)
             {
-                if (GetPage.MessageControl != null)
+                if (pgParent.MessageControl != null)
                 {
-                    if ((GetPage.MessageControl as CustomizeXMessage).IsVisible)
+                    if ((pgParent.MessageControl as CustomizeXMessage).IsVisible)
                     {
-                        GetPage.MessageControl.SubCloseMessage();
+                        pgParent.MessageControl.SubCloseMessage();
                     }
                 }
             }
