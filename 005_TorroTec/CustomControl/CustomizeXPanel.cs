@@ -360,8 +360,8 @@ namespace TorroTec.CustomControl
             {
                 if (blnFound || ctrl == null)
                 {
-                    var varVisible = (blnVisibleOnly ? v.IsVisible : true);
-                    if (varVisible)
+                    var blnVisible = (blnVisibleOnly ? v.IsVisible : true);
+                    if (blnVisible)
                     {
                         return v;
                     }
