@@ -316,17 +316,17 @@ namespace TorroTec.CustomControl
         protected virtual void SubLoadCmbTCompData(PeldaVia.Public.ModLibVariable.EnmThemeComponentsType enmTCompType)
         {
             // Get Theme ID
-            var lstRows1 = PeldaVia.Public.ModLibVariable.SQLiteDatabase.SubProcessData(
+            var lstSetting = PeldaVia.Public.ModLibVariable.SQLiteDatabase.SubProcessData(
                     PeldaVia.Public.ModLibVariable.EnmQueryType.Select, "Setting");
 
             // Check Theme ID exists
-            if (lstRows1.Count > 0)
+            if (lstSetting.Count > 0)
             {
                 //Retrieve Theme ID
-                int intThemeID = int.Parse(JObject.Parse(lstRows1[0].varJsonData)["intThemeID"].ToString());
+                int intThemeID = int.Parse(JObject.Parse(lstSetting[0].varJsonData)["intThemeID"].ToString());
 
                 //Retrieve Theme Details
-                var lstRows2 = PeldaVia.Public.ModLibVariable.SQLiteDatabase.SubProcessData(
+                var lstThemeDetails = PeldaVia.Public.ModLibVariable.SQLiteDatabase.SubProcessData(
                     PeldaVia.Public.ModLibVariable.EnmQueryType.Select,
                     "OfflineData",
                     null,
@@ -334,7 +334,7 @@ namespace TorroTec.CustomControl
                     new ObservableCollection<object>() { "MeteorGeneral.clsTheme.Details.SubSearchSelect", intThemeID, (int)enmTCompType });
 
                 JArray jarrData = new JArray();
-                foreach (var item in lstRows2)
+                foreach (var item in lstThemeDetails)
                     jarrData.Add(JObject.Parse(item.varJsonData));
 
                 cmbTComp.ItemSourceJSon = jarrData;
