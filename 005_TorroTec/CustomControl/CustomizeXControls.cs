@@ -531,9 +531,9 @@ namespace TorroTec.CustomControl
                 TabSkip = true
             };
 
-            var g = new TapGestureRecognizer();
-            g.Tapped += BtnClose_Clicked;
-            btnClose.GestureRecognizers.Add(g);
+            var tapClose = new TapGestureRecognizer();
+            tapClose.Tapped += BtnClose_Clicked;
+            btnClose.GestureRecognizers.Add(tapClose);
 
             Children.Add(new CustomizeXPanel()
             {
@@ -578,11 +578,11 @@ namespace TorroTec.CustomControl
             blnIsMessageShouldAppear = true;//進入此控制項的 SubSetMessage 函數就表示此訊息要出現
             if (ModGenPub.ParentPage(this) != null)
             {
-                var l = (CustomizeXRelativeLayout)ModGenPub.ParentPage(this).MainLayout;
-                l.ForceLayout();
-                if (l.Children.IndexOf(this) != -1)
+                var rlMain = (CustomizeXRelativeLayout)ModGenPub.ParentPage(this).MainLayout;
+                rlMain.ForceLayout();
+                if (rlMain.Children.IndexOf(this) != -1)
                 {
-                    l.RaiseChild(this);//把控制項移到該父容器的最後！
+                    rlMain.RaiseChild(this);//把控制項移到該父容器的最後！
                 }
             }
         }
