@@ -18,20 +18,20 @@ namespace JalsaLin.Pages {
                 base.Theme = EnmThemeOption.LightGreen;
 
                 string[] varHeader = new string[] { "Reg No.", "GSTID", "Database", "Phone", "Fax", "Address", "Post Code", "City", "State", "Country", "Email", "Website" };
-                string[] len = new string[] { "charRegistrationNo", "varTax", "charDataBaseNm", "varOfficePhone", "varOfficeFax", "varAddr", "charPostCode", "varCity", "intStateID", "intCountryID", "varOfficeEmail", "varWebsite" };
+                string[] varFieldNm = new string[] { "charRegistrationNo", "varTax", "charDataBaseNm", "varOfficePhone", "varOfficeFax", "varAddr", "charPostCode", "varCity", "intStateID", "intCountryID", "varOfficeEmail", "varWebsite" };
                 for (int i = 0;i< varHeader.Length;i++) {
                     List<View> varView = new List<View>() { new CustomizeXLabel { HorizontalOptions = LayoutOptions.StartAndExpand, Text = varHeader[i], FontAttributes = FontAttributes.Bold, MinimumWidthRequest = 80, WidthRequest = 80, Theme = EnmThemeOption.StandardGreen }
                                             , new CustomizeXLabel { HorizontalOptions = LayoutOptions.Center, Theme = EnmThemeOption.StandardGreen, Text = ":" } };
                     if (varHeader[i] == "State") {
-                        cmbStateNm.DatabaseFieldName = len[i];
+                        cmbStateNm.DatabaseFieldName = varFieldNm[i];
                         varView.AddRange(new List<View>() { lblStateName, cmbStateNm });
                     }
                     else if (varHeader[i] == "Country") {
-                        cmbCountryNm.DatabaseFieldName = len[i];
+                        cmbCountryNm.DatabaseFieldName = varFieldNm[i];
                         varView.AddRange(new List<View>() { lblCountryName, cmbCountryNm });
                     }
                     else {
-                        varView.Add(new CustomizeXLabel { HorizontalOptions = LayoutOptions.EndAndExpand, DatabaseFieldName = len[i], Theme = EnmThemeOption.FormInput, WidthRequest = 250 });
+                        varView.Add(new CustomizeXLabel { HorizontalOptions = LayoutOptions.EndAndExpand, DatabaseFieldName = varFieldNm[i], Theme = EnmThemeOption.FormInput, WidthRequest = 250 });
                     }
                     CustomizeXPanel pnlAddress = new CustomizeXPanel {
                         HorizontalOptions = LayoutOptions.StartAndExpand,
