@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using TorroTec.CustomControl;
@@ -113,7 +112,7 @@ namespace JalsaLin.Pages
 
                 HasUnevenRows = true;
                 ItemTemplate = new DataTemplate(typeof(ItemListCell));
-                ItemsSource = (IEnumerable)new ItemList();
+                ItemsSource = new ItemList();
 
                 BeginRefresh();
             }

@@ -499,7 +499,7 @@ namespace JalsaLin.Pages
 
                 await SubLoginSuccess();
 
-                Application.Current.MainPage = (Page)ModProjectVariable.frmRootLoad;
+                Application.Current.MainPage = ModProjectVariable.frmRootLoad;
             }
             catch (Exception ex)
             {
@@ -682,7 +682,7 @@ namespace JalsaLin.Pages
                         ModLibPublic.SubFillControl(jLogin, null, () =>
                          {
                              btnLogin_Clicked(btnLogin, new EventArgs());
-                         }, (View)Content);
+                         }, Content);
 
                         txtUserID.Unfocus();
                     }

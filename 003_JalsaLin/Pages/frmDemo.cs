@@ -13,7 +13,7 @@ namespace JalsaLin.Pages
             SubInitProperties();
 
             CustomizeXScrollView vwMainScroll = new CustomizeXScrollView();
-            vwMainScroll.Content = (CustomizeXPanel)FntGenerateMainPanel();
+            vwMainScroll.Content = FntGenerateMainPanel();
 
             Content = vwMainScroll;
         }

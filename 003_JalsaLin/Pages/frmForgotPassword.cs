@@ -215,7 +215,7 @@ namespace JalsaLin.Pages
                 {
                     await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.NonQuery, new ObservableCollection<string> { "True" },
                         new ObservableCollection<string>() { "InsertUpdate" }, new ObservableCollection<string> { null }, new ObservableCollection<string> { null },
-                        new ObservableCollection<string>() { varFunction }, new ObservableCollection<string>() { varClass }, new ObservableCollection<string> {null }, new ObservableCollection<string> { null }, new ObservableCollection<int> { (int)EnmChangeActionType.Confirm }, new ObservableCollection<string> { null }, new ObservableCollection<int>() {(int) 0 }, new ObservableCollection<int>() {0 },
+                        new ObservableCollection<string>() { varFunction }, new ObservableCollection<string>() { varClass }, new ObservableCollection<string> {null }, new ObservableCollection<string> { null }, new ObservableCollection<int> { (int)EnmChangeActionType.Confirm }, new ObservableCollection<string> { null }, new ObservableCollection<int>() {0 }, new ObservableCollection<int>() {0 },
                         new ObservableCollection<Layout<View>[]> { new Layout<View>[] { pnl } },
                         new ObservableCollection<InterListing[]>() { null });
                     MessageControl.SubSetMessage("Success", "Password has been changed. Now you can login with your new password.", ModLibVariable.EnmMessageType.Success, true);
