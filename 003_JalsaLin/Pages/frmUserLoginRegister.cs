@@ -92,7 +92,7 @@ namespace JalsaLin.Pages
                     new ObservableCollection<string> {ClassNameEntry},
                     new ObservableCollection<string> {null},
                     new ObservableCollection<string> {null},
-                    new ObservableCollection<int> {2},
+                    new ObservableCollection<int> {(int)EnmObserverCollectionIndex.SaveData},
                     new ObservableCollection<string> {null},
                     new ObservableCollection<int> {0},
                     new ObservableCollection<int> {0},

@@ -55,7 +55,7 @@ namespace JalsaLin.ReportBase
                                                         this,
                                                         CancelToken,
                                                         "",
-                                                        0,
+                                                        EnmRetrieveDataBehaviour.None,
                                                         new ObservableCollection<string>() { varSPNm + "," + varDTNm },
                                                         new ObservableCollection<string>() { "SearchProperty" },
                                                         new ObservableCollection<string>() { varReturnColumnsEntry },
