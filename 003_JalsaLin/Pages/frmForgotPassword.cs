@@ -17,7 +17,7 @@ namespace JalsaLin.Pages
     {// RequestEmail
         //Verify VerificationCode
         //Update new Password
-        ObservableCollection<JArray> jData1 = new ObservableCollection<JArray>();
+        ObservableCollection<JArray> jUserData = new ObservableCollection<JArray>();
         CustomizeXPanel pnlForgotPassword = new CustomizeXPanel();
         public frmForgotPassword()
         {
@@ -55,7 +55,7 @@ namespace JalsaLin.Pages
             txtCode5.MaxLength = 1;
             CustomizeXTextBox txtCode6 = new CustomizeXTextBox() { BaseID = "txtCode6", WidthRequest = 30, FontSize = 24, Keyboard = Keyboard.Numeric, HorizontalTextAlignment = TextAlignment.Center };
             txtCode6.MaxLength = 1;
-            CustomizeXLabel xlbl = new CustomizeXLabel() { DatabaseFieldName = "varResetPasswordToken", BaseID = "lblCode", IsVisible=false };
+            CustomizeXLabel lblCode = new CustomizeXLabel() { DatabaseFieldName = "varResetPasswordToken", BaseID = "lblCode", IsVisible=false };
             CustomizeXPanel pnlVerificationCode = new CustomizeXPanel() { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.Start, HorizontalOptions = LayoutOptions.CenterAndExpand };
             pnlVerificationCode.Children.Add(txtCode1);
             pnlVerificationCode.Children.Add(txtCode2);
@@ -63,7 +63,7 @@ namespace JalsaLin.Pages
             pnlVerificationCode.Children.Add(txtCode4);
             pnlVerificationCode.Children.Add(txtCode5);
             pnlVerificationCode.Children.Add(txtCode6);
-            var pnl = ModProjectPublic.FntGenerateGroupPanel("Verification Code:", new List<View>() { pnlVerificationCode, xlbl, btnVerify, btnBack, btnRetry }, "pnlContent", "SearchProperty");
+            var pnl = ModProjectPublic.FntGenerateGroupPanel("Verification Code:", new List<View>() { pnlVerificationCode, lblCode, btnVerify, btnBack, btnRetry }, "pnlContent", "SearchProperty");
             txtCode1.TextChanged += (s, e) => txtCode1_TextChanged(s, e, pnl);
             txtCode2.TextChanged += (s, e) => txtCode2_TextChanged(s, e, pnl);
             txtCode3.TextChanged += (s, e) => txtCode3_TextChanged(s, e, pnl);
@@ -107,9 +107,9 @@ namespace JalsaLin.Pages
             string varCode4 = (pnl.FntFindControlByID("txtCode4") as CustomizeXTextBox).Text;
             string varCode5 = (pnl.FntFindControlByID("txtCode5") as CustomizeXTextBox).Text;
             string varCode6 = (pnl.FntFindControlByID("txtCode6") as CustomizeXTextBox).Text;
-            var xlbl = pnl.FntFindControlByID("lblCode") as CustomizeXLabel;
-            xlbl.FillControlValue = varCode1 + varCode2 + varCode3 + varCode4 + varCode5 + varCode6;
-            return xlbl;
+            var lblCode = pnl.FntFindControlByID("lblCode") as CustomizeXLabel;
+            lblCode.FillControlValue = varCode1 + varCode2 + varCode3 + varCode4 + varCode5 + varCode6;
+            return lblCode;
         }
 
         async void BtnRetrieve_Clicked(object sender, EventArgs e,CustomizeXPanel pnl)
@@ -122,7 +122,7 @@ namespace JalsaLin.Pages
             {
                 btnRetry.IsEnabled = false;
                 btnRetrieve.IsEnabled = false;
-                jData1 = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.NonQuery, new ObservableCollection<string> { varInputEmail },
+                jUserData = await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.NonQuery, new ObservableCollection<string> { varInputEmail },
                     new ObservableCollection<string>() { "InsertUpdate" },
                     new ObservableCollection<string> { "intUserID,charEmail" },
                     new ObservableCollection<string>() { null }, new ObservableCollection<string>() { "SubForgotMobilePassword" }, new ObservableCollection<string>() { "MeteorGeneral.clsMasUser" },
@@ -153,7 +153,7 @@ namespace JalsaLin.Pages
             var btnRetry = pnl.FntFindControlByID("btnRetry");
             try
             {
-                await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.NonQuery, new ObservableCollection<string> { jData1[0][0]["intUserID"].ToString()+ ","+ verifyCode.Text },
+                await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.NonQuery, new ObservableCollection<string> { jUserData[0][0]["intUserID"].ToString()+ ","+ verifyCode.Text },
                     new ObservableCollection<string>() { "InsertUpdate" },new ObservableCollection<string> { null },new ObservableCollection<string>() { null },                              
                     new ObservableCollection<string>() {"SubMobileCodeVerification" }, new ObservableCollection<string>() { "MeteorGeneral.clsMasUser" },
                     new ObservableCollection<string>() {null }, new ObservableCollection<string> { null }, new ObservableCollection<int>() { 0 }, new ObservableCollection<string>() { null }, new ObservableCollection<int>() { 0 }, new ObservableCollection<int>() { 0 },
@@ -210,7 +210,7 @@ namespace JalsaLin.Pages
             try
             {
                 pnl.Children.Remove(pnl.FntFindControlByID("lblUserIDChangePassword"));
-                pnl.Children.Add(new CustomizeXLabel() { BaseID = "lblUserIDChangePassword", DatabaseFieldName = "intUserIDChangePassword", IsVisible = false, FillControlValue = jData1[0][0]["intUserID"].ToString() });
+                pnl.Children.Add(new CustomizeXLabel() { BaseID = "lblUserIDChangePassword", DatabaseFieldName = "intUserIDChangePassword", IsVisible = false, FillControlValue = jUserData[0][0]["intUserID"].ToString() });
                 if (password==newPassword)
                 {
                     await ModLibPublic.FntGeneralRetrieveData(this, CancelToken, "", ModLibVariable.EnmRetrieveDataBehaviour.NonQuery, new ObservableCollection<string> { "True" },
