@@ -333,11 +333,11 @@ namespace JalsaLin.Pages
         #region Function
         private async void SubCreateStateCountry(CustomizeXComboBox cmbStateNm, CustomizeXComboBox cmbCountryNm, CustomizeXPanel pnl)
         {
-            ObservableCollection<JArray> jData1 = await FntRetrieveComboBoxSource(ServiceUrl, cpgPersonalInfo, cpgPersonalInfo.CancelToken, false, "Adm_StateTbl");
-            ObservableCollection<JArray> jData2 = await FntRetrieveComboBoxSource(ServiceUrl, cpgPersonalInfo, cpgPersonalInfo.CancelToken, false, "Adm_CountryTbl");
+            ObservableCollection<JArray> jStateData = await FntRetrieveComboBoxSource(ServiceUrl, cpgPersonalInfo, cpgPersonalInfo.CancelToken, false, "Adm_StateTbl");
+            ObservableCollection<JArray> jCountryData = await FntRetrieveComboBoxSource(ServiceUrl, cpgPersonalInfo, cpgPersonalInfo.CancelToken, false, "Adm_CountryTbl");
 
-            cmbStateNm.ItemSourceJSon = jData1[0];
-            cmbCountryNm.ItemSourceJSon = jData2[0];
+            cmbStateNm.ItemSourceJSon = jStateData[0];
+            cmbCountryNm.ItemSourceJSon = jCountryData[0];
 
             SubFillControl((JObject)UserInfo[0], fillControl: pnl);
         }
