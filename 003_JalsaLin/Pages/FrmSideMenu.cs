@@ -14,7 +14,7 @@ namespace JalsaLin.Pages
     public class FrmSideMenu : CustomizeXContentPage
     {
         #region Declaration
-        private CustomizeXLabel txtUserNm;
+        private CustomizeXLabel lblUserNm;
         #endregion
 
         #region Properties
@@ -63,8 +63,8 @@ namespace JalsaLin.Pages
         #region Event Function
         void FrmSideMenu_Appeared (object sender, EventArgs e)
         {
-            if (txtUserNm != null) {
-                txtUserNm.Text = (string)ModLibVariable.UserInfo [0] ["varUserNm"];
+            if (lblUserNm != null) {
+                lblUserNm.Text = (string)ModLibVariable.UserInfo [0] ["varUserNm"];
             }
         }
         #endregion
@@ -251,7 +251,7 @@ namespace JalsaLin.Pages
                 Source = "bg_fade.png"
             };
 
-            txtUserNm = new CustomizeXLabel {
+            lblUserNm = new CustomizeXLabel {
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Text = (string)ModLibVariable.UserInfo [0] ["varUserNm"],
                 Theme = ModLibVariable.EnmThemeOption.MENU_HEADER
@@ -270,7 +270,7 @@ namespace JalsaLin.Pages
             Grid.SetRowSpan (imgHeader, gdNew.RowDefinitions.Count);
             gdNew.Children.Add (imgHeader);
             gdNew.Children.Add (imgUser, 1, 1);
-            gdNew.Children.Add (txtUserNm, 3, 1);
+            gdNew.Children.Add (lblUserNm, 3, 1);
             var tapUserProfile = new TapGestureRecognizer ();
             tapUserProfile.Tapped += (sender, e) => NavigateToUserProfile (this, e);
             gdNew.GestureRecognizers.Add (tapUserProfile);
@@ -307,18 +307,18 @@ namespace JalsaLin.Pages
         /// <returns>The menu group template.</returns>
         protected virtual ViewCell FntGenerateMenuGroupTemplate ()
         {
-            CustomizeXLabel varSource = new CustomizeXLabel {
+            CustomizeXLabel lblTitle = new CustomizeXLabel {
                 VerticalOptions = LayoutOptions.Center,
                 TextColor = ModGenPub.MeteorColor.PrimaryDark,
                 Theme = ModLibVariable.EnmThemeOption.MENU_HEADER
             };
-            varSource.SetBinding (Label.TextProperty, "Title");
+            lblTitle.SetBinding (Label.TextProperty, "Title");
 
             var layout = new CustomizeXPanel {
                 Orientation = StackOrientation.Horizontal,
                 Theme = ModLibVariable.EnmThemeOption.MENU_GROUP
             };
-            layout.Children.Add (varSource);
+            layout.Children.Add (lblTitle);
 
             return new ViewCell {
                 View = layout
@@ -342,7 +342,7 @@ namespace JalsaLin.Pages
                 Theme = ModLibVariable.EnmThemeOption.MENU_ITEM
             };
 
-            var varSource = new CustomizeXLabel {
+            var lblTitle = new CustomizeXLabel {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 VerticalOptions = LayoutOptions.Center,
                 Theme = ModLibVariable.EnmThemeOption.MENU_ITEM_TEXT,
@@ -351,14 +351,14 @@ namespace JalsaLin.Pages
             icon.SetBinding (Label.TextProperty, "IconSource");
             icon.SetBinding (Label.TextColorProperty, "IconColor");
 
-            varSource.SetBinding (Label.TextProperty, "Title");
+            lblTitle.SetBinding (Label.TextProperty, "Title");
 
             var layout = new CustomizeXPanel {
                 Orientation = StackOrientation.Horizontal,
                 Theme = ModLibVariable.EnmThemeOption.MENU_ITEM_LAYOUT
             };
             layout.Children.Add (icon);
-            layout.Children.Add (varSource);
+            layout.Children.Add (lblTitle);
 
             return new ViewCell {
                 View = layout
