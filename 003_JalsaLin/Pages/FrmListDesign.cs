@@ -39,10 +39,10 @@ namespace JalsaLin.Pages
             Content = vwMain;
 
 
-            ToolbarItem Tbi0 = new ToolbarItem("Search", "", () => { }, ToolbarItemOrder.Default, 0);
-            ToolbarItems.Add(Tbi0);
+            ToolbarItem tbiSearch = new ToolbarItem("Search", "", () => { }, ToolbarItemOrder.Default, 0);
+            ToolbarItems.Add(tbiSearch);
 
-            Tbi0.Clicked += Tbi0_Clicked;
+            tbiSearch.Clicked += TbiSearch_Clicked;
 
             txtSearchBar.SearchButtonPressed += async (sender, e) =>
             {
@@ -59,7 +59,7 @@ namespace JalsaLin.Pages
             vwItemList.EndRefresh();
         }
 
-        private void Tbi0_Clicked(object sender, EventArgs e)
+        private void TbiSearch_Clicked(object sender, EventArgs e)
         {
             if (txtSearchBar.HeightRequest == intSearchBarHeight)
             {
