@@ -29,7 +29,7 @@ namespace JalsaLin.Pages
         private bool blnGetServiceUrl = false;
         private bool blnRegisterVisible = false;   //Login need register
         private bool blnIsSkipLicense = false;     //Login have no license -> use cusotmized page for setting (SetValue)
-        private double intContainerMaxWidth = 320;  //normal container max width [for ios special! if not container will be damage]
+        private double dblContainerMaxWidth = 320;  //normal container max width [for ios special! if not container will be damage]
 
         private Action<object, EventArgs> acAppearringForRoot;
 
@@ -258,9 +258,9 @@ namespace JalsaLin.Pages
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
         private void Content_SizeChanged(object sender, EventArgs e)
         {
-            double intPctWidth = pnlContainer.Width;
+            double dblPctWidth = pnlContainer.Width;
 
-            pnlContainer.WidthRequest = intPctWidth > intContainerMaxWidth ? intContainerMaxWidth : intPctWidth;
+            pnlContainer.WidthRequest = dblPctWidth > dblContainerMaxWidth ? dblContainerMaxWidth : dblPctWidth;
         }
 
         /// <summary>Handles the Clicked event of the btnForgotPassword control.</summary>
@@ -438,7 +438,7 @@ namespace JalsaLin.Pages
             {
                 clsCustomizeCTS _CancelToken = new clsCustomizeCTS();
                 var varServiceURL_ = ServiceUrl;
-                var varIsAuthenticated_ = ModLibVariable.EnmRetrieveDataBehaviour.NoDialogBox;
+                var varBehaviour_ = ModLibVariable.EnmRetrieveDataBehaviour.NoDialogBox;
                 var strAny_ = new ObservableCollection<string>() { "true" };
                 var strStoreProcedure_ = new ObservableCollection<string>() { "SearchProperty" };
                 var strKeyAndValuePairs_ = new ObservableCollection<string>() { "varKeys,varValue" };
@@ -455,11 +455,11 @@ namespace JalsaLin.Pages
                 var AllControls = new ObservableCollection<Layout<View>[]>() { null };
 
 
-                var aa2 = await ModLibPublic.FntGeneralRetrieveData(null, _CancelToken, varServiceURL_, varIsAuthenticated_, strAny_, strStoreProcedure_, strKeyAndValuePairs_,
+                var jRefControl = await ModLibPublic.FntGeneralRetrieveData(null, _CancelToken, varServiceURL_, varBehaviour_, strAny_, strStoreProcedure_, strKeyAndValuePairs_,
                     intQueryCondition_, strFunctionName_, strClassName_, strUserID_, strUserPassword_, intPageIndex_, strOrderBy_, intRetrieveTop_, intListMaxItem_,
                        AllControls);
 
-                ModLibVariable.RefControl = aa2[0];
+                ModLibVariable.RefControl = jRefControl[0];
             }
             catch (Exception ex)
             {
