@@ -46,8 +46,8 @@ namespace JalsaLin.Pages {
 
         private async void AutoLoadComboBox(Action AcAfterLoadAllComboBox) {
             try {
-                var aryPanel = await ModLibPublic.FntRetrieveComboBoxSource(ModLibVariable.ServiceUrl, this, CancelToken, false, "Adm_LanguageTbl", "", "", "", "", "");
-                cmbLanguage.ItemSourceJSon = aryPanel[0];
+                var jLanguageData = await ModLibPublic.FntRetrieveComboBoxSource(ModLibVariable.ServiceUrl, this, CancelToken, false, "Adm_LanguageTbl", "", "", "", "", "");
+                cmbLanguage.ItemSourceJSon = jLanguageData[0];
 
                 AcAfterLoadAllComboBox();
             } catch (Exception ex) {
@@ -113,11 +113,11 @@ namespace JalsaLin.Pages {
 
         protected virtual void SubLoadData() {
             try {
-                var clsDBModel = ModLibVariable.SQLiteDatabase.SubProcessData(
+                var lstDBModel = ModLibVariable.SQLiteDatabase.SubProcessData(
                     ModLibVariable.EnmQueryType.Select, "Setting", null, new ObservableCollection<string> { SQLiteFieldName }, new ObservableCollection<object> { SQLiteSettingName });
 
-                if (clsDBModel.Count > 0) {
-                    ModLibPublic.SubFillControl(JObject.Parse(clsDBModel[0].varJsonData), null, null, Content);
+                if (lstDBModel.Count > 0) {
+                    ModLibPublic.SubFillControl(JObject.Parse(lstDBModel[0].varJsonData), null, null, Content);
                 } else {
                     blnShowSaveSuccessMessage = false;
                     SubSaveData();
