@@ -35,14 +35,14 @@ namespace JalsaLin.Pages
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
                 Theme = ModLibVariable.EnmThemeOption.FormDetailHeader
             };
-            CustomizeXPanel pnlAppVer = new CustomizeXPanel() { Theme = ModLibVariable.EnmThemeOption.PanelPurple };
-            pnlAppVer.Children.Add(new CustomizeXLabel() { VerticalOptions = LayoutOptions.CenterAndExpand, Theme = ModLibVariable.EnmThemeOption.FormHeader, Text = "Developer information" });
-            CustomizeXPanel mpnlAppVer = new CustomizeXPanel() { Theme = ModLibVariable.EnmThemeOption.TableRow };
-            mpnlAppVer.Children.Add(picLogo);
-            mpnlAppVer.Children.Add(lblAppVersion);
+            CustomizeXPanel pnlDeveloperHeader = new CustomizeXPanel() { Theme = ModLibVariable.EnmThemeOption.PanelPurple };
+            pnlDeveloperHeader.Children.Add(new CustomizeXLabel() { VerticalOptions = LayoutOptions.CenterAndExpand, Theme = ModLibVariable.EnmThemeOption.FormHeader, Text = "Developer information" });
+            CustomizeXPanel pnlAppVer = new CustomizeXPanel() { Theme = ModLibVariable.EnmThemeOption.TableRow };
+            pnlAppVer.Children.Add(picLogo);
+            pnlAppVer.Children.Add(lblAppVersion);
             CustomizeXPanel pnlMain = new CustomizeXPanel() { Theme = ModLibVariable.EnmThemeOption.MainPanel };
-            pnlMain.Children.Add(mpnlAppVer);
             pnlMain.Children.Add(pnlAppVer);
+            pnlMain.Children.Add(pnlDeveloperHeader);
             pnlMain.Children.Add(new pnlCompanyProfileAddress());
             return pnlMain;
         }
