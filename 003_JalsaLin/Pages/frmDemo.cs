@@ -32,12 +32,12 @@ namespace JalsaLin.Pages
                     ModGenPub.FntBuildInfoLabelsAndFields("I/C No.", 80, "varIC", "00000000000"),
                 })));
 
-            CustomizeXTextBox txtTextBox = ModGenPub.FntBuildStandardControlField<CustomizeXTextBox>("Month");
-            CustomizeXTextBox txtTextBox1 = ModGenPub.FntBuildStandardControlField<CustomizeXTextBox>("Year");
+            CustomizeXTextBox txtMonth = ModGenPub.FntBuildStandardControlField<CustomizeXTextBox>("Month");
+            CustomizeXTextBox txtYear = ModGenPub.FntBuildStandardControlField<CustomizeXTextBox>("Year");
 
             CustomizeXPanel vwPanel = new CustomizeXPanel { Orientation = StackOrientation.Horizontal };
-            vwPanel.Children.Add(txtTextBox);
-            vwPanel.Children.Add(txtTextBox1);
+            vwPanel.Children.Add(txtMonth);
+            vwPanel.Children.Add(txtYear);
 
             CustomizeXPanel vwPage2 = ModGenPub.FntBuildGroupPanel("Demo User Details",
                 ModGenPub.FntBuildGroupBodyPanel((new List<View> {
