@@ -279,11 +279,11 @@ namespace JalsaLin.Pages
             ctrlView1.HorizontalOptions = LayoutOptions.EndAndExpand;
             ctrlView1.VerticalOptions = LayoutOptions.Center;
 
-            var gridContainer = new CustomizeXPanel { Orientation = StackOrientation.Horizontal };
-            gridContainer.Children.Add(ctrlView);
-            gridContainer.Children.Add(ctrlView1);
+            var pnlRow = new CustomizeXPanel { Orientation = StackOrientation.Horizontal };
+            pnlRow.Children.Add(ctrlView);
+            pnlRow.Children.Add(ctrlView1);
 
-            return gridContainer;
+            return pnlRow;
         }
         #endregion
     }
