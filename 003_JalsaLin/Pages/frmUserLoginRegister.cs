@@ -92,7 +92,7 @@ namespace JalsaLin.Pages
                     new ObservableCollection<string> {ClassNameEntry},
                     new ObservableCollection<string> {null},
                     new ObservableCollection<string> {null},
-                    new ObservableCollection<int> {2},
+                    new ObservableCollection<int> {(int)EnmObserverCollectionIndex.SaveData},
                     new ObservableCollection<string> {null},
                     new ObservableCollection<int> {0},
                     new ObservableCollection<int> {0},
@@ -279,11 +279,11 @@ namespace JalsaLin.Pages
             ctrlView1.HorizontalOptions = LayoutOptions.EndAndExpand;
             ctrlView1.VerticalOptions = LayoutOptions.Center;
 
-            var gridContainer = new CustomizeXPanel { Orientation = StackOrientation.Horizontal };
-            gridContainer.Children.Add(ctrlView);
-            gridContainer.Children.Add(ctrlView1);
+            var pnlRow = new CustomizeXPanel { Orientation = StackOrientation.Horizontal };
+            pnlRow.Children.Add(ctrlView);
+            pnlRow.Children.Add(ctrlView1);
 
-            return gridContainer;
+            return pnlRow;
         }
         #endregion
     }
