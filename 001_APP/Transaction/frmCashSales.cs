@@ -106,9 +106,5 @@ namespace IxroNix.Transaction
             PnlMain.Children.Add(PnlAccCode);
             return PnlMain;
         }
-        protected override CustomizeXContentPage FntGenerateCustomerSearchPage()
-        {
-            return base.FntGenerateCustomerSearchPage();
-        }
     }
 }

@@ -28,9 +28,5 @@ namespace IxroNix.Transaction
             PnlMain.Children.Add(ChkIsIV);
             return PnlMain;
         }
-        protected override CustomizeXContentPage FntGenerateCustomerSearchPage()
-        {
-            return base.FntGenerateCustomerSearchPage();
-        }
     }
 }

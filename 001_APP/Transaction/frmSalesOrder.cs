@@ -21,10 +21,5 @@ namespace IxroNix.Transaction
             PropertyClassName = "GARMENIXClass.clsSO";
             varTrxType = "SO";
         }
-
-        protected override CustomizeXContentPage FntGenerateCustomerSearchPage()
-        {
-            return base.FntGenerateCustomerSearchPage();
-        }
     }
 }
